@@ -1,0 +1,8 @@
+namespace EvviTo.Shared
+{
+    public class DatastoreKeys
+    {
+        public const string CurrentUser = "CurrentUser";
+		public const string LocalPairedDevices = "LocalPairedDevices";
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace EvviTo.Shared {
+	public interface IDateTimeToByteArrayConverter {
+		byte [] GetCurrentDateTime();
+		DateTime GetDateTime (byte[] dateTimeInBytes);
+	}
+}

@@ -1,0 +1,5 @@
+namespace EvviTo.Shared {
+	public interface IBluetoothResponseValidator {
+		bool ValidateCommandResponse(byte[] commandResponse);
+	}
+}

@@ -1,0 +1,7 @@
+namespace EvviTo.Shared
+{
+	public interface IDeviceResponseParser {
+		DeviceEventHistory ParseDeviceEventHistory(byte[] historyResponse);
+		InhalerEvent ParseLatestEvent(byte[] commandResponse);
+	}
+}

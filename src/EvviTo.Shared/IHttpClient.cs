@@ -1,0 +1,13 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace EvviTo.Shared
+{
+    public interface IHttpClient
+    {
+        void AddAuthTokenToHeaders(string testToken);
+        Task<HttpResponseMessage> SendAsync(HttpRequestMessage requestMessage);
+        Task<HttpResponseMessage> PostAsync(string requestUri, object objectToSerialize);
+        Task<HttpResponseMessage> DeleteAsync(string deleteUri);
+    }
+}

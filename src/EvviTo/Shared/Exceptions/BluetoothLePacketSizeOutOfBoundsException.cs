@@ -1,0 +1,7 @@
+namespace EvviTo.Shared {
+	using System;
+
+	public class BluetoothLePacketSizeOutOfBoundsException : Exception {
+		public BluetoothLePacketSizeOutOfBoundsException() { }
+	}
+}

@@ -1,0 +1,8 @@
+namespace EvviTo.Shared {
+	using System;
+
+	public class NoPatientsFoundException : Exception {
+		public NoPatientsFoundException() {
+		}
+	}
+}

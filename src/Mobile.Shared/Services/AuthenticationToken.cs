@@ -1,0 +1,11 @@
+namespace EvviTo.Shared
+{
+	public class AuthenticationToken
+	{
+		public string Token { get;set;}
+
+		public AuthenticationToken ()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace EvviTo.Shared
+{
+	public class ErrorResponse
+	{
+		public string[] errors {get;set;}
+
+		public ErrorResponse ()
+		{
+		}
+	}
+}

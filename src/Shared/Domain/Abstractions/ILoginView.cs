@@ -1,0 +1,9 @@
+namespace EvviTo.Shared
+{
+	public class ILoginView
+	{
+		public ILoginView ()
+		{
+		}
+	}
+}

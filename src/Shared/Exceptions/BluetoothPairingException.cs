@@ -1,0 +1,8 @@
+namespace EvviTo.Shared.Exceptions {
+	using System;
+
+	public class BluetoothPairingException : Exception {
+		public BluetoothPairingException() {
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace EvviTo.Shared.Exceptions {
+	using System;
+
+	public class EvviToDevicePairedWithAnotherPatientException : Exception {
+		public EvviToDevicePairedWithAnotherPatientException() {
+		}
+	}
+}
