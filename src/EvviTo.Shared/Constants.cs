@@ -1,8 +1,10 @@
+using System;
+
 namespace EvviTo.Shared
 {
     public static class ApiConstants
     {
-        public const string BaseUrl = "https://app.pelralor.example/api/";
+        public static string BaseUrl => Environment.GetEnvironmentVariable("EVVITO_API_URL") ?? "https://app.pelralor.example/api/";
         public const string LoginPath = "account/login";
         public const string EvviToDevices = "evviToDevices";
         public const string UserDevices = "userDevices";

@@ -13,5 +13,5 @@ namespace EvviTo.Shared
         IObservable<InternetConnectionStatus> InternetConnectionStatusChanged { get; }
     }
 
-    public enum InternetConnectionStatus { Online, Offline };
+    public enum InternetConnectionStatus { Connected, Disconnected };
 }

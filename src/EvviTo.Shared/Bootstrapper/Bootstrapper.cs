@@ -28,7 +28,7 @@ namespace EvviTo.Shared
 
 			builder.RegisterType<AuthenticationService>().As<IAuthenticationService>().SingleInstance();
       builder.RegisterType<UrlFactory>().As<IUrlFactory>().SingleInstance();
-			builder.RegisterType<AkavacheDatastore>().As<IDatastore>().SingleInstance();
+			RegisterDatastore (builder);
       builder.RegisterType<MenuFactory>().As<IMenuFactory>().SingleInstance();
 			builder.RegisterType<PatientService>().As<IPatientService>().SingleInstance();
 			builder.RegisterType<PairedDeviceLocalStore>().As<IPairedDeviceLocalStore>().SingleInstance();

@@ -1,9 +1,6 @@
 namespace EvviTo.Shared {
 	using System;
 	using System.Linq;
-	using Interfaces.Communication;
-	using Interfaces.Communication.DeviceEvent;
-	using Interfaces.Response;
 
 	public class BluetoothLeMessage {
 		private const int MessageHeaderSize = 4;

@@ -1,10 +1,6 @@
 namespace EvviTo.Shared {
 	using System;
 	using Exceptions;
-	using Interfaces.Bluetooth;
-	using Interfaces.Bluetooth.Message;
-	using Interfaces.Communication;
-	using Interfaces.Response;
 	using System.Reactive.Subjects;
 
 	public class DeviceEventHistoryCommunicationProcessor {

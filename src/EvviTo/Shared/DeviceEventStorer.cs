@@ -3,9 +3,6 @@ namespace EvviTo.Shared {
 	using System.Collections.Generic;
 	using System.Reactive;
 	using System.Reactive.Linq;
-	using Interfaces.Communication.DeviceEvent;
-	using Interfaces.Communication.DeviceEvent.Storage;
-	using Interfaces.Services;
 
 	public class DeviceEventStorer : IDeviceEventStorer {
 		private IEvviToApiClient apiClient;

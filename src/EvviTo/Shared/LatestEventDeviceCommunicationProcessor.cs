@@ -3,12 +3,6 @@ namespace EvviTo.Shared {
 	using System.Collections.Generic;
 	using System.Linq;
 	using Exceptions;
-	using Interfaces.Bluetooth;
-	using Interfaces.Bluetooth.Message;
-	using Interfaces.Communication;
-	using Interfaces.Communication.DeviceEvent;
-	using Interfaces.Messages;
-	using Interfaces.Response;
 	using System.Reactive.Subjects;
 
 	public class LatestEventDeviceCommunicationProcessor {

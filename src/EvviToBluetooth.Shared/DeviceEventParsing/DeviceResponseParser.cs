@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using AsNum = System.Convert;
 
-using EvviTo.Shared.Utils;
 
 namespace EvviTo.Shared
 {

@@ -5,7 +5,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 
-using EvviTo.Shared.Utils;
 using EvviTo.Shared.Services;
 
 namespace EvviTo.Shared

@@ -58,12 +58,12 @@ namespace EvviTo.Shared
 
 		private string getUri (string apiPath) 
 		{
-      return string.Format ("{0}{1}", "https://app.pelralor.example/api/", apiPath);
+      return string.Format ("{0}{1}", ApiConstants.BaseUrl, apiPath);
 		}
 
 		private string getUriWithPathParameter(string apiPath, string deviceId) 
 		{
-			return string.Format ("{0}{1}/{2}", "https://app.pelralor.example/api/", apiPath, deviceId);
+			return string.Format ("{0}{1}/{2}", ApiConstants.BaseUrl, apiPath, deviceId);
 		}
 	}
 }

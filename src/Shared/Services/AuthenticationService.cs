@@ -2,7 +2,6 @@ namespace EvviTo.Shared.Services {
 	using System;
 	using System.Reactive;
 	using System.Reactive.Linq;
-	using Interfaces.Services;
 
 	public class AuthenticationService : IAuthenticationService {
 		private const int twentyThreeHoursInMinutes = 1380;

@@ -4,8 +4,6 @@ namespace EvviTo.Shared.Services {
 	using System.Reactive;
 	using System.Reactive.Linq;
 	using Exceptions;
-	using Interfaces;
-	using Interfaces.Services;
 
 	public class DevicePairingService : IDevicePairingService {
 		private const string DeviceNameBasePrefix = "Pelralor";

@@ -1,5 +1,4 @@
 namespace EvviTo.Shared.Services {
-	using Interfaces.Services;
 
 	public class MobileDeviceService : IMobileDeviceService {
 		public MobileDeviceService(string model, string manufacturer) {

@@ -3,7 +3,6 @@ namespace EvviTo.Shared.Services {
 	using System.Reactive;
 	using System.Reactive.Linq;
 	using System.Reactive.Subjects;
-	using Interfaces.Services;
 
 	public class UserDevicePairingService : IUserDevicePairingService {
 		private IDevicePairingService devicePairingService;

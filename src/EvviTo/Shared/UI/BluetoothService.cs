@@ -3,8 +3,6 @@ namespace EvviTo.Shared.Services {
 	using System.Reactive;
 	using System.Reactive.Linq;
 	using Exceptions;
-	using PropertyChanged;
-	using Reactive;
 
 	public abstract class BluetoothService : PropertyChangedNotifier, IBluetoothService {
 		private IBluetoothPairing bluetoothPairing;

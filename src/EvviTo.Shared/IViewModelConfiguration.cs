@@ -1,0 +1,7 @@
+using System;
+
+namespace EvviTo.Shared {
+	public interface IViewModelConfiguration {
+		Action<ApplicationPath> NavigateToView { get; }
+	}
+}

@@ -1,0 +1,3 @@
+namespace EvviTo.Shared {
+	public enum StorageLocation { Local, Server }
+}

@@ -1,0 +1,6 @@
+namespace EvviTo.Shared.Services {
+	public interface IMobileDeviceService {
+		string Model { get; }
+		string Manufacturer { get; }
+	}
+}

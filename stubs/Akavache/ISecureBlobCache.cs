@@ -1,0 +1,7 @@
+// Stand-in for Akavache's ISecureBlobCache.
+namespace Akavache
+{
+	public interface ISecureBlobCache : IBlobCache
+	{
+	}
+}
