@@ -2,12 +2,31 @@ using System;
 using Android.App;
 using Android.Runtime;
 using EvviTo.Shared;
-using HockeyApp.Android;
 using EvviTo.Shared.Services;
 using Android.Content;
 
 namespace EvviTo.Android
 {
+	[Application]
+	public class EvviToApplication : Application
+	{
+		AndroidBootstrapper bootstrapper;
+
+		public EvviToApplication(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
+		{
+		}
+
+		public static Context MainApplicationContext { get; private set; }
+
+		public override void OnCreate()
+		{
+			base.OnCreate();
+			MainApplicationContext = this;
+			bootstrapper = new AndroidBootstrapper();
+			RegisterActivityLifecycleCallbacks(new EvviToActivityLifecycleHandler(this));
+		}
+	}
+
 	public class EvviToActivityLifecycleHandler : Java.Lang.Object, global::Android.App.Application.IActivityLifecycleCallbacks
 	{
 		EvviToApplication application;

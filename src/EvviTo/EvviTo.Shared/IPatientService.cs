@@ -1,7 +1,7 @@
 using System;
 using System.Reactive;
 
-namespace EvviTo.Shared.Services
+namespace EvviTo.Shared
 {
     public interface IPatientService
     {
