@@ -15,7 +15,7 @@ namespace EvviTo.Shared
         private readonly IPatientService patientService;
         private readonly IPairedDeviceLocalStore localStore;
 
-        private Subject<List<PairedDevice>> pairedDeviceSubject;
+        private ReplaySubject<List<PairedDevice>> pairedDeviceSubject;
         private IDisposable observableHandle;
 	    private bool disposed;
 
@@ -72,7 +72,7 @@ namespace EvviTo.Shared
 
 		private IObservable<List<PairedDevice>> GetPairedDevicesFromServer()
 		{
-		    pairedDeviceSubject = new Subject<List<PairedDevice>>();
+		    pairedDeviceSubject = new ReplaySubject<List<PairedDevice>>();
 
 		    observableHandle = apiClient.GetDevices(patientService.CurrentPatient.PatientId)
 		                                .Subscribe(devices => OnDevicesFound(devices),
