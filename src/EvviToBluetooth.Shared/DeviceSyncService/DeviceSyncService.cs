@@ -48,6 +48,7 @@ namespace EvviTo.Shared
 		        PublishStatus(SyncStatus.ErrorSearchingForPairedDevices);
 		    }
 
+		    isLastDevice = true;
 		    CompleteSync();
 		}
 
