@@ -17,7 +17,7 @@ namespace EvviTo.Android
 		private UUID CLIENT_UUID = UUID.FromString ("00002902-0000-1000-8000-00805F9B34FB");
 
 		private readonly object syncLock = new object ();
-		private Subject<Unit> bluetoothActionComplete = new Subject<Unit>();
+		private AsyncSubject<Unit> bluetoothActionComplete = new AsyncSubject<Unit>();
 
 		private bool isTxEnabled;
 		private byte[] commandMessage;
@@ -62,7 +62,7 @@ namespace EvviTo.Android
 		}
 
 		public IObservable<Unit> ConnectToDevice(BluetoothDevice foundDevice) {
-			bluetoothActionComplete = new Subject<Unit> ();
+			bluetoothActionComplete = new AsyncSubject<Unit> ();
 			BluetoothConnectionStatus = ConnectionStatus.Connecting;
 			gatt = foundDevice.ConnectGatt (EvviToApplication.MainApplicationContext, false, this);
 			return bluetoothActionComplete;
@@ -81,7 +81,7 @@ namespace EvviTo.Android
 
 		public IObservable<Unit> SendCommand(byte[] commandMessage) {
 			timesCommandSent = 0;
-			bluetoothActionComplete = new Subject<Unit>();
+			bluetoothActionComplete = new AsyncSubject<Unit>();
 			this.commandMessage = commandMessage;
 			processCommandResponseAction = OnCommandCompleted;
 			publishCommandErrorMessageAction = (string errorMessage) => PublishErrorNotification(GetGattErrorMessage(commandMessage));

@@ -6,7 +6,7 @@ namespace EvviTo.Shared {
 	public class DeviceEventHistoryCommunicationProcessor {
 		private IDeviceResponseParser responseParser;
 		private IBluetoothDeviceMessageFactory messageFactory;
-		private Subject<DeviceEventHistory> eventHistorySubject;
+		private AsyncSubject<DeviceEventHistory> eventHistorySubject;
 
 		public DeviceEventHistoryCommunicationProcessor(IDeviceResponseParser responseParser,
 		                                                IBluetoothDeviceMessageFactory messageFactory) {
@@ -36,7 +36,7 @@ namespace EvviTo.Shared {
 		}
 
 		public void Initialise() {
-			eventHistorySubject = new Subject<DeviceEventHistory>();
+			eventHistorySubject = new AsyncSubject<DeviceEventHistory>();
 		}
 
 		public IObservable<DeviceEventHistory> LatestEventHistoryObservable {

@@ -7,7 +7,7 @@ namespace EvviTo.Shared {
 
 	public class LatestEventDeviceCommunicationProcessor {
 		private const int MessageHeaderSize = 4;
-		private Subject<List<InhalerEvent>> latestEventSubject;
+		private AsyncSubject<List<InhalerEvent>> latestEventSubject;
 		private readonly IBluetoothDeviceMessageFactory messageFactory;
 		private readonly IDeviceResponseParser responseProcessor;
 		private List<InhalerEvent> retrievedEvents;
@@ -92,7 +92,7 @@ namespace EvviTo.Shared {
 		}
 
 		public void Initialise() {
-			latestEventSubject = new Subject<List<InhalerEvent>>();
+			latestEventSubject = new AsyncSubject<List<InhalerEvent>>();
 			retrievedEvents = new List<InhalerEvent>();
 		}
 
