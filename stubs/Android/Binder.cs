@@ -1,5 +1,6 @@
 // Stand-in for Android's binder thread: Bluetooth callbacks run on it one at a time, in order, each after a
-// short radio delay, so never before the call that caused them has returned.
+// short radio delay, so never before the call that caused them has returned (a call made on the main looper
+// has returned when the looper has finished what it was running).
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -24,6 +25,11 @@ namespace AndroidStandIn
 		internal static void Post(Action action)
 		{
 			Interlocked.Increment(ref pending);
+			if (Android.OS.Looper.MainLooper.IsCurrentThread)
+			{
+				Android.OS.Looper.MainLooper.Post(() => queue.Add(action));
+				return;
+			}
 			queue.Add(action);
 		}
 
@@ -31,7 +37,7 @@ namespace AndroidStandIn
 		{
 			foreach (var action in queue.GetConsumingEnumerable())
 			{
-				Thread.Sleep(5);
+				Thread.Sleep(10);
 				try
 				{
 					action();

@@ -60,7 +60,9 @@ namespace AndroidHost
 		public string Run(string command)
 		{
 			var words = command.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-			var said = Do(words[0], words.Skip(1).ToArray());
+			var said = Activity.IsFinishing && !new[] { "screen", "inhalers", "wait", "waitfor" }.Contains(words[0])
+				? "the app has finished: start it again"
+				: Do(words[0], words.Skip(1).ToArray());
 			WaitUntilIdle();
 			return (said == null ? "" : said + Environment.NewLine) + Screen();
 		}
@@ -147,6 +149,10 @@ namespace AndroidHost
 				if (index < 0)
 				{
 					said = string.Join(Environment.NewLine, menu.Items.Select((item, position) => position + " " + item.Title));
+				}
+				else if (index >= menu.Items.Count)
+				{
+					said = "the menu has no item " + index;
 				}
 				else
 				{
