@@ -32,6 +32,7 @@ namespace AndroidStandIn
 			BluetoothAddress = phone.BluetoothAddress;
 			Network = phone.Network ?? "wifi";
 			Inhalers = phone.Inhalers ?? new List<Inhaler>();
+			System.Net.Http.HttpClient.DefaultProxy = new PhoneNetwork();
 			Context.ForgetReceivers();
 			lock (Android.App.Dialog.Showing)
 			{
