@@ -48,8 +48,8 @@ namespace EvviTo.Shared
 		        PublishStatus(SyncStatus.ErrorSearchingForPairedDevices);
 		    }
 
-		    isLastDevice = true;
-		    CompleteSync();
+		    statusSubject.OnCompleted();
+		    CleanUp();
 		}
 
 		private void OnPairedDevicesFound(List<PairedDevice> pairedDevices)
