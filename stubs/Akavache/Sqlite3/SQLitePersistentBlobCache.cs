@@ -20,7 +20,7 @@ namespace Akavache.Sqlite3
 		{
 			get
 			{
-				var folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), BlobCache.ApplicationName);
+				var folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), BlobCache.ApplicationName);
 				return Path.Combine(folder, fileName);
 			}
 		}
