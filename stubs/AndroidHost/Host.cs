@@ -39,6 +39,7 @@ namespace AndroidHost
 			{
 				Looper.MainLooper.Crashes.Clear();
 			}
+			Splat.ModeDetector.OverrideModeDetector(new AppMode());
 			RxApp.MainThreadScheduler = new LooperScheduler();
 			var app = Assembly.Load("EvviTo.Android");
 			var applicationType = app.GetTypes().Single(type => type.GetCustomAttribute<ApplicationAttribute>() != null);

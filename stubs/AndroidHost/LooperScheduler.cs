@@ -29,4 +29,13 @@ namespace AndroidHost
 			return new CompositeDisposable(cancelled, work, timer);
 		}
 	}
+
+	/// <summary>The app runs as an app, even when a test starts it: ReactiveUI uses the schedulers it is given.</summary>
+	public sealed class AppMode : Splat.IModeDetector
+	{
+		public bool? InUnitTestRunner()
+		{
+			return false;
+		}
+	}
 }
