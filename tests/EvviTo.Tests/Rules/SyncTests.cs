@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using EvviTo.Shared;
+using Xunit;
+
+namespace EvviTo.Tests.Rules
+{
+    public class SyncTests
+    {
+        class Inhaler : IBluetoothDeviceOperations, ILastSyncedEventRetriever
+        {
+            public DeviceEventHistory History;
+            public InhalerEvent LastSynced;
+            public int Requested;
+
+            public IObservable<InhalerEvent> GetLastSyncedEvent(string evvitoId) => Observable.Return(LastSynced);
+            public IObservable<Unit> Connect(EvviToDevice device) => Observable.Return(Unit.Default);
+            public IObservable<Unit> SendCommand(byte[] commandMessage) => Observable.Return(Unit.Default);
+            public IObservable<Unit> Disconnect() => Observable.Return(Unit.Default);
+            public IObservable<DeviceEventHistory> GetDeviceEventHistory() => Observable.Return(History);
+
+            public IObservable<List<InhalerEvent>> GetLatestEvents(int numberOfEvents)
+            {
+                Requested = numberOfEvents;
+                return Observable.Return(Enumerable.Range(0, numberOfEvents).Select(index => new InhalerEvent()).ToList());
+            }
+        }
+
+        class Source : IDeviceSyncDeviceRetriever, IDeviceEventRetriever, IDeviceEventStorer
+        {
+            public readonly Subject<List<PairedDevice>> Devices = new Subject<List<PairedDevice>>();
+            public List<InhalerEvent> Events = new List<InhalerEvent>();
+            public IObservable<StorageLocation> Storing = Observable.Return(StorageLocation.Server);
+            public int Stored;
+
+            public IObservable<List<PairedDevice>> GetDevices() => Devices;
+            public IObservable<List<InhalerEvent>> GetEvents(string evviToDeviceId) => Observable.Return(Events);
+
+            public IObservable<StorageLocation> StoreEvents(List<InhalerEvent> events)
+            {
+                Stored += events.Count;
+                return Storing;
+            }
+        }
+
+        [Theory]
+        [InlineData(10, 10, 7, 3)]
+        [InlineData(10, 2, 5, 2)]
+        [InlineData(5, 0, -1, 0)]
+        [InlineData(4, 10, -1, 4)]
+        [InlineData(7, 7, 7, 0)]
+        public void TheRetrieverAsksForTheRecordsSinceTheLastSyncedOne(int latest, int stored, int lastSynced, int expected)
+        {
+            var inhaler = new Inhaler
+            {
+                History = new DeviceEventHistory { LatestEventNumber = latest, NumberOfEventsStoredInDevice = stored },
+                LastSynced = lastSynced < 0 ? null : new InhalerEvent { InhalerRecordId = lastSynced }
+            };
+            var retriever = new DeviceEventRetriever(inhaler, inhaler, new FakePatientService(),
+                new BluetoothDeviceMessageFactory(new Crc8ChecksumCalculator(), new FixedClock()));
+
+            var events = retriever.GetEvents("C0:FF:EE:00:00:01").Wait();
+
+            Assert.Equal(expected, inhaler.Requested);
+            Assert.Equal(expected, events.Count);
+            Assert.All(events, inhalerEvent => Assert.Equal("C0:FF:EE:00:00:01 1", inhalerEvent.EvvitoDeviceId + " " + inhalerEvent.PatientId));
+        }
+
+        static (List<SyncStatus> statuses, List<Exception> errors, Source source) Sync(Action<Source> arrange, Exception devicesError = null)
+        {
+            var source = new Source();
+            arrange(source);
+            var statuses = new List<SyncStatus>();
+            var errors = new List<Exception>();
+            new DeviceSyncService(source, source, source).Sync().Subscribe(statuses.Add, errors.Add, () => statuses.Add((SyncStatus)(-1)));
+            if (devicesError != null)
+            {
+                source.Devices.OnError(devicesError);
+            }
+            else
+            {
+                source.Devices.OnNext(new List<PairedDevice> { new PairedDevice { EvviToDeviceId = "C0:FF:EE:00:00:01" } });
+            }
+            return (statuses, errors, source);
+        }
+
+        [Fact]
+        public void NoMatchingPairedDeviceEndsTheSyncWithThatStatus()
+        {
+            var sync = Sync(source => { }, new NoMatchingPairedDevicesException());
+
+            Assert.Equal(new[] { SyncStatus.NoPairedDevicesFound, (SyncStatus)(-1) }, sync.statuses);
+        }
+
+        [Fact]
+        public void NoNewEventsCompleteTheSyncWithoutStoring()
+        {
+            var sync = Sync(source => { });
+
+            Assert.Equal(new[] { SyncStatus.GettingEvents, SyncStatus.SyncComplete, (SyncStatus)(-1) }, sync.statuses);
+            Assert.Equal(0, sync.source.Stored);
+        }
+
+        [Fact]
+        public void NewEventsAreStoredAndAStoringErrorReachesTheSubscriber()
+        {
+            var stored = Sync(source => source.Events.Add(new InhalerEvent()));
+            var failed = Sync(source =>
+            {
+                source.Events.Add(new InhalerEvent());
+                source.Storing = Observable.Throw<StorageLocation>(new Exception("server down"));
+            });
+
+            Assert.Equal(new[] { SyncStatus.GettingEvents, SyncStatus.StoringEvents, SyncStatus.EventsStoredOnServer, SyncStatus.SyncComplete, (SyncStatus)(-1) }, stored.statuses);
+            Assert.IsType<ErrorStoringEventsException>(Assert.Single(failed.errors));
+            Assert.Equal(1, failed.source.Stored);
+        }
+    }
+}
