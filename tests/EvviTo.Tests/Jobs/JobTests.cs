@@ -165,6 +165,18 @@ namespace EvviTo.Tests.Jobs
             }
         }
 
+        /// <summary>From My Devices, through How To Pair and the scan, pairs with Pelralor 01; returns what the scan found.</summary>
+        static string PairTheInhalerFound(AppSession app)
+        {
+            app.Do("tap PairNewDeviceButton");
+            app.Do("tap findDevicesButton");
+            var found = app.Do("waitfor Pelralor 01 5");
+            app.Do("tap DeviceRadioButton");
+            app.Do("tap PairButton");
+            app.Do("ok");
+            return found;
+        }
+
         [Fact]
         public void PairingNamesTheInhalerAndRecordsItWithThePhone()
         {
@@ -172,12 +184,7 @@ namespace EvviTo.Tests.Jobs
             {
                 app.Start();
                 app.SignInToMyDevices("alice@pelralor.example", "alice-pass");
-                app.Do("tap PairNewDeviceButton");
-                app.Do("tap findDevicesButton");
-                Assert.DoesNotContain("Headphones", app.Do("waitfor Pelralor 01 5"));
-                app.Do("tap DeviceRadioButton");
-                app.Do("tap PairButton");
-                app.Do("ok");
+                Assert.DoesNotContain("Headphones", PairTheInhalerFound(app));
                 app.Do("waitfor Title: Successfully Paired");
 
                 var inhaler = Phone.Inhalers[0];
@@ -191,12 +198,7 @@ namespace EvviTo.Tests.Jobs
 
                 app.Start();
                 app.SignInToMyDevices("dave@pelralor.example", "dave-pass");
-                app.Do("tap PairNewDeviceButton");
-                app.Do("tap findDevicesButton");
-                app.Do("waitfor Pelralor 01 5");
-                app.Do("tap DeviceRadioButton");
-                app.Do("tap PairButton");
-                app.Do("ok");
+                PairTheInhalerFound(app);
                 Assert.Contains("paired with a different patient", app.Do("waitfor Dialog: Error"));
             }
         }
