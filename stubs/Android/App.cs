@@ -70,8 +70,6 @@ namespace Android.App
 
 		public bool IsFinishing { get; private set; }
 
-		internal bool OptionsMenuInvalidated { get; set; } = true;
-
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}
@@ -94,9 +92,9 @@ namespace Android.App
 			return false;
 		}
 
+		/// <summary>The host builds the options menu each time it is shown, so there is nothing to rebuild.</summary>
 		public void InvalidateOptionsMenu()
 		{
-			OptionsMenuInvalidated = true;
 		}
 
 		public virtual void OnBackPressed()
