@@ -84,6 +84,7 @@ public class PelralorStore
 
 	public bool AddPhone(JsonObject phone)
 	{
+		int id;
 		lock (gate)
 		{
 			if (phones.Any(stored => (string)stored["macAddress"] == (string)phone["macAddress"]
@@ -91,15 +92,16 @@ public class PelralorStore
 			{
 				return false;
 			}
+			id = ++lastPhoneId;
 			phones.Add(new JsonObject
 			{
-				["userDeviceId"] = ++lastPhoneId,
+				["userDeviceId"] = id,
 				["name"] = (string)phone["name"],
 				["macAddress"] = (string)phone["macAddress"],
 				["evvitoDeviceId"] = (string)phone["evvitoDeviceId"]
 			});
 		}
-		Write($"stored phone {lastPhoneId} \"{phone["name"]}\" {phone["macAddress"]} paired with {phone["evvitoDeviceId"]}");
+		Write($"stored phone {id} \"{phone["name"]}\" {phone["macAddress"]} paired with {phone["evvitoDeviceId"]}");
 		return true;
 	}
 
