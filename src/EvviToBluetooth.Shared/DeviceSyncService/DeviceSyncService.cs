@@ -9,7 +9,8 @@ namespace EvviTo.Shared
         private IDeviceSyncDeviceRetriever deviceRetriever;
         private IDeviceEventRetriever eventRetriever;
         private IDeviceEventStorer eventStorer;
-        private Subject<SyncStatus> statusSubject;
+        private ReplaySubject<SyncStatus> statusSubject;
+        private Queue<PairedDevice> devicesToSync;
         private bool isLastDevice;
         private IDisposable deviceListener;
         private IDisposable eventListener;
@@ -28,13 +29,13 @@ namespace EvviTo.Shared
 		{
 		    if (statusSubject != null) return statusSubject;
 
-		    statusSubject = new Subject<SyncStatus>();
+		    var createdSubject = statusSubject = new ReplaySubject<SyncStatus>();
 
 		    deviceListener = deviceRetriever.GetDevices()
 		                                    .Subscribe(pairedDevices => OnPairedDevicesFound(pairedDevices),
 		                                               error => OnErrorFindingDevices(error));
 
-		    return statusSubject;
+		    return createdSubject;
 		}
 
 		private void OnErrorFindingDevices(Exception error)
@@ -54,17 +55,13 @@ namespace EvviTo.Shared
 
 		private void OnPairedDevicesFound(List<PairedDevice> pairedDevices)
 		{
-		    isLastDevice = false;
-
-		    for (int index = 0; index < pairedDevices.Count; index++)
-		    {
-		        isLastDevice = (index + 1) == pairedDevices.Count;
-		        GetEvents(pairedDevices[index]);
-		    }
+		    devicesToSync = new Queue<PairedDevice>(pairedDevices);
+		    GetEvents(devicesToSync.Dequeue());
 		}
 
 		private void GetEvents(PairedDevice device)
 		{
+		    isLastDevice = devicesToSync.Count == 0;
 		    PublishStatus(SyncStatus.GettingEvents);
 
 		    eventListener = eventRetriever.GetEvents(device.EvviToDeviceId)
@@ -124,7 +121,13 @@ namespace EvviTo.Shared
 
 		private void CompleteSync()
 		{
-		    if (!isLastDevice) return;
+		    if (!isLastDevice)
+		    {
+		        if (eventListener != null) eventListener.Dispose();
+		        GetEvents(devicesToSync.Dequeue());
+		        return;
+		    }
+
 		    PublishStatus(SyncStatus.SyncComplete);
 		    statusSubject.OnCompleted();
 		    CleanUp();

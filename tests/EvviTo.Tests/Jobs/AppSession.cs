@@ -70,11 +70,11 @@ namespace EvviTo.Tests.Jobs
             return Do("waitfor PairNewDeviceButton");
         }
 
-        /// <summary>What the server would hold had Alice paired this phone with Pelralor 01.</summary>
-        public void PairOnServer(int patientId = 1, string phoneAddress = "02:00:00:AA:BB:CC")
+        /// <summary>What the server would hold had Alice paired this phone with the inhaler (Pelralor 01 unless named).</summary>
+        public void PairOnServer(int patientId = 1, string phoneAddress = "02:00:00:AA:BB:CC", string inhaler = "C0:FF:EE:00:00:01")
         {
-            Server.AddInhaler(new System.Text.Json.Nodes.JsonObject { ["name"] = "Pelralor Alice", ["evvitoDeviceId"] = "C0:FF:EE:00:00:01", ["patientId"] = patientId });
-            Server.AddPhone(new System.Text.Json.Nodes.JsonObject { ["name"] = "Google Pixel 3", ["macAddress"] = phoneAddress, ["evvitoDeviceId"] = "C0:FF:EE:00:00:01" });
+            Server.AddInhaler(new System.Text.Json.Nodes.JsonObject { ["name"] = "Pelralor Alice", ["evvitoDeviceId"] = inhaler, ["patientId"] = patientId });
+            Server.AddPhone(new System.Text.Json.Nodes.JsonObject { ["name"] = "Google Pixel 3", ["macAddress"] = phoneAddress, ["evvitoDeviceId"] = inhaler });
         }
 
         public void Dispose()

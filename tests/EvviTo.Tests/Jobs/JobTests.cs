@@ -12,6 +12,11 @@ namespace EvviTo.Tests.Jobs
     {
         const string NoBluetoothPhone = @"{ ""manufacturer"": ""Acme"", ""model"": ""One"", ""bluetooth"": ""none"", ""network"": ""wifi"" }";
 
+        /// <summary>The phone with Pelralor 02 in range as well, each inhaler holding the records given.</summary>
+        static string TwoInhalers(int records) => AppSession.Phone
+            .Replace(@"{ ""name"": ""Headphones""", @"{ ""name"": ""Pelralor 02"", ""address"": ""C0:FF:EE:00:00:02"", ""records"": [ RECORDS ] }, { ""name"": ""Headphones""")
+            .Replace("RECORDS", string.Join(",", Enumerable.Repeat(AppSession.Record, records)));
+
         [Fact]
         public void SigningInShowsTheDashboardOrWhyNot()
         {
@@ -209,21 +214,27 @@ namespace EvviTo.Tests.Jobs
             using (var app = new AppSession())
             {
                 app.PairOnServer();
-                app.Start();
+                app.PairOnServer(inhaler: "C0:FF:EE:00:00:02");
+                app.Start(TwoInhalers(1));
                 app.SignIn("alice@pelralor.example", "alice-pass");
                 app.Do("menu 5");
                 app.Do("waitfor Device Sync Complete");
-                var record = app.Server.Records.Single();
+                Assert.Equal(2, app.Server.Records.Count);
+                var record = app.Server.Records[0];
                 Assert.Equal(1, (int)record["inhalerRecordId"]);
                 Assert.Equal(85, (int)record["inhalationScore"]);
                 Assert.Equal("Green", (string)record["lightColour"]);
                 Assert.Equal(new DateTimeOffset(2026, 12, 1, 8, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), (long)record["eventStartTimestamp"]);
+                Assert.All(Phone.Inhalers.Take(2), inhaler => Assert.NotNull(inhaler.Clock));
 
-                app.Start(records: 3);
+                app.Start(TwoInhalers(3));
                 app.Do("waitfor Title: Dashboard");
                 app.Do("menu 5");
                 app.Do("waitfor Device Sync Complete");
-                Assert.Equal(new[] { 1, 2, 3 }, app.Server.Records.Select(stored => (int)stored["inhalerRecordId"]));
+                app.Do("tap TryAgainButton");
+                app.Do("waitfor Device Sync Complete");
+                Assert.Equal(new[] { "01 1", "02 1", "01 2", "01 3", "02 2", "02 3" },
+                    app.Server.Records.Select(stored => ((string)stored["evvitoDeviceId"]).Substring(15) + " " + stored["inhalerRecordId"]));
 
                 app.Do("bluetooth off");
                 app.Do("tap TryAgainButton");
@@ -235,9 +246,20 @@ namespace EvviTo.Tests.Jobs
                 Assert.Contains("You must be connected to the internet to sync", app.Do("ok"));
                 app.Do("network wifi");
 
-                app.Server.RemovePhone(1);
-                app.Do("tap TryAgainButton");
-                Assert.Contains("[TryAgainButton] Button \"Try Again\"", app.Do("waitfor No paired devices found."));
+                for (int removed = 0; removed < 2; removed++)
+                {
+                    app.Do("menu 2");
+                    app.Do("waitfor PairedDeviceIdTextView");
+                    app.Do("tap PairedDeviceIdTextView");
+                    app.Do("tap RemoveButton");
+                    app.Do("ok");
+                    app.Do("waitfor PairNewDeviceButton");
+                }
+                for (int sync = 0; sync < 6; sync++)
+                {
+                    app.Do(sync == 0 ? "menu 5" : "tap TryAgainButton");
+                    Assert.Contains("[TryAgainButton] Button \"Try Again\"", app.Do("waitfor No paired devices found."));
+                }
             }
         }
 

@@ -32,13 +32,24 @@ namespace EvviTo.Tests.Rules
 
         class Source : IDeviceSyncDeviceRetriever, IDeviceEventRetriever, IDeviceEventStorer
         {
-            public readonly Subject<List<PairedDevice>> Devices = new Subject<List<PairedDevice>>();
+            public readonly ReplaySubject<List<PairedDevice>> Devices = new ReplaySubject<List<PairedDevice>>();
+            public readonly List<PairedDevice> Paired = new List<PairedDevice> { new PairedDevice { EvviToDeviceId = "C0:FF:EE:00:00:01" } };
             public List<InhalerEvent> Events = new List<InhalerEvent>();
             public IObservable<StorageLocation> Storing = Observable.Return(StorageLocation.Server);
             public int Stored;
+            /// <summary>When set, each inhaler's events come when the test sends them, and the log says when each read is let go.</summary>
+            public List<Subject<List<InhalerEvent>>> Reading;
+            public readonly List<string> Log = new List<string>();
 
             public IObservable<List<PairedDevice>> GetDevices() => Devices;
-            public IObservable<List<InhalerEvent>> GetEvents(string evviToDeviceId) => Observable.Return(Events);
+
+            public IObservable<List<InhalerEvent>> GetEvents(string evviToDeviceId)
+            {
+                if (Reading == null) return Observable.Return(Events);
+                Log.Add("read " + evviToDeviceId);
+                Reading.Add(new Subject<List<InhalerEvent>>());
+                return Reading[Reading.Count - 1].Finally(() => Log.Add("released " + evviToDeviceId));
+            }
 
             public IObservable<StorageLocation> StoreEvents(List<InhalerEvent> events)
             {
@@ -70,28 +81,34 @@ namespace EvviTo.Tests.Rules
             Assert.All(events, inhalerEvent => Assert.Equal("C0:FF:EE:00:00:01 1", inhalerEvent.EvvitoDeviceId + " " + inhalerEvent.PatientId));
         }
 
-        static (List<SyncStatus> statuses, List<Exception> errors, Source source) Sync(Action<Source> arrange, Exception devicesError = null)
+        /// <summary>Syncs, the paired devices (or the error) answered before Sync, before the subscription or after it.</summary>
+        static (List<SyncStatus> statuses, List<Exception> errors, Source source) Sync(Action<Source> arrange, Exception devicesError = null,
+                                                                                     string answered = "after Subscribe")
         {
             var source = new Source();
             arrange(source);
             var statuses = new List<SyncStatus>();
             var errors = new List<Exception>();
-            new DeviceSyncService(source, source, source).Sync().Subscribe(statuses.Add, errors.Add, () => statuses.Add((SyncStatus)(-1)));
-            if (devicesError != null)
+            Action answer = () =>
             {
-                source.Devices.OnError(devicesError);
-            }
-            else
-            {
-                source.Devices.OnNext(new List<PairedDevice> { new PairedDevice { EvviToDeviceId = "C0:FF:EE:00:00:01" } });
-            }
+                if (devicesError != null) source.Devices.OnError(devicesError);
+                else source.Devices.OnNext(source.Paired);
+            };
+            if (answered == "before Sync") answer();
+            var sync = new DeviceSyncService(source, source, source).Sync();
+            if (answered == "before Subscribe") answer();
+            sync.Subscribe(statuses.Add, errors.Add, () => statuses.Add((SyncStatus)(-1)));
+            if (answered == "after Subscribe") answer();
             return (statuses, errors, source);
         }
 
-        [Fact]
-        public void NoMatchingPairedDeviceEndsTheSyncWithThatStatus()
+        [Theory]
+        [InlineData("before Sync")]
+        [InlineData("before Subscribe")]
+        [InlineData("after Subscribe")]
+        public void NoMatchingPairedDeviceEndsTheSyncWithThatStatus(string answered)
         {
-            var sync = Sync(source => { }, new NoMatchingPairedDevicesException());
+            var sync = Sync(source => { }, new NoMatchingPairedDevicesException(), answered);
 
             Assert.Equal(new[] { SyncStatus.NoPairedDevicesFound, (SyncStatus)(-1) }, sync.statuses);
         }
@@ -103,6 +120,23 @@ namespace EvviTo.Tests.Rules
 
             Assert.Equal(new[] { SyncStatus.GettingEvents, SyncStatus.SyncComplete, (SyncStatus)(-1) }, sync.statuses);
             Assert.Equal(0, sync.source.Stored);
+        }
+
+        [Fact]
+        public void PairedInhalersAreSyncedOneAfterAnother()
+        {
+            var sync = Sync(source =>
+            {
+                source.Reading = new List<Subject<List<InhalerEvent>>>();
+                source.Paired.Add(new PairedDevice { EvviToDeviceId = "C0:FF:EE:00:00:02" });
+            });
+            sync.source.Reading[0].OnNext(new List<InhalerEvent> { new InhalerEvent() });
+            sync.source.Reading[1].OnNext(new List<InhalerEvent>());
+
+            Assert.Equal(new[] { "read C0:FF:EE:00:00:01", "released C0:FF:EE:00:00:01", "read C0:FF:EE:00:00:02", "released C0:FF:EE:00:00:02" },
+                         sync.source.Log);
+            Assert.Equal(new[] { SyncStatus.GettingEvents, SyncStatus.StoringEvents, SyncStatus.EventsStoredOnServer,
+                                 SyncStatus.GettingEvents, SyncStatus.SyncComplete, (SyncStatus)(-1) }, sync.statuses);
         }
 
         [Fact]
