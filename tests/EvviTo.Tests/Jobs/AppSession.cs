@@ -39,11 +39,11 @@ namespace EvviTo.Tests.Jobs
 
         public Host Host { get; private set; }
 
-        /// <summary>Starts the app on a phone with the Pelralor 01 inhaler holding the records given.</summary>
+        /// <summary>Starts the app on the phone given (or the one with Pelralor 01), its inhalers holding the records given.</summary>
         public string Start(string phone = null, int records = 1)
         {
             var file = Path.Combine(folder, "phone.json");
-            File.WriteAllText(file, phone ?? Phone.Replace("RECORDS", string.Join(",", Enumerable.Repeat(Record, records))));
+            File.WriteAllText(file, (phone ?? Phone).Replace("RECORDS", string.Join(",", Enumerable.Repeat(Record, records))));
             Host = Host.Start(file);
             return Host.Screen();
         }

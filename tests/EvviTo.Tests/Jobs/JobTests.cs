@@ -12,10 +12,9 @@ namespace EvviTo.Tests.Jobs
     {
         const string NoBluetoothPhone = @"{ ""manufacturer"": ""Acme"", ""model"": ""One"", ""bluetooth"": ""none"", ""network"": ""wifi"" }";
 
-        /// <summary>The phone with Pelralor 02 in range as well, each inhaler holding the records given.</summary>
-        static string TwoInhalers(int records) => AppSession.Phone
-            .Replace(@"{ ""name"": ""Headphones""", @"{ ""name"": ""Pelralor 02"", ""address"": ""C0:FF:EE:00:00:02"", ""records"": [ RECORDS ] }, { ""name"": ""Headphones""")
-            .Replace("RECORDS", string.Join(",", Enumerable.Repeat(AppSession.Record, records)));
+        /// <summary>The phone with Pelralor 02 in range as well.</summary>
+        static readonly string TwoInhalers = AppSession.Phone
+            .Replace(@"{ ""name"": ""Headphones""", @"{ ""name"": ""Pelralor 02"", ""address"": ""C0:FF:EE:00:00:02"", ""records"": [ RECORDS ] }, { ""name"": ""Headphones""");
 
         [Fact]
         public void SigningInShowsTheDashboardOrWhyNot()
@@ -215,7 +214,7 @@ namespace EvviTo.Tests.Jobs
             {
                 app.PairOnServer();
                 app.PairOnServer(inhaler: "C0:FF:EE:00:00:02");
-                app.Start(TwoInhalers(1));
+                app.Start(TwoInhalers);
                 app.SignIn("alice@pelralor.example", "alice-pass");
                 app.Do("menu 5");
                 app.Do("waitfor Device Sync Complete");
@@ -227,7 +226,7 @@ namespace EvviTo.Tests.Jobs
                 Assert.Equal(new DateTimeOffset(2026, 12, 1, 8, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), (long)record["eventStartTimestamp"]);
                 Assert.All(Phone.Inhalers.Take(2), inhaler => Assert.NotNull(inhaler.Clock));
 
-                app.Start(TwoInhalers(3));
+                app.Start(TwoInhalers, records: 3);
                 app.Do("waitfor Title: Dashboard");
                 app.Do("menu 5");
                 app.Do("waitfor Device Sync Complete");
