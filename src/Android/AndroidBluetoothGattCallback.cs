@@ -71,6 +71,7 @@ namespace EvviTo.Android
 		public IObservable<Unit> Disconnect () {
 			DisableTxNotifications ();
 			if (gatt != null) {
+				bluetoothActionComplete = new AsyncSubject<Unit> ();
 				BluetoothConnectionStatus = ConnectionStatus.Disconnecting;
 				gatt.Disconnect ();
 			} else {
@@ -139,6 +140,8 @@ namespace EvviTo.Android
 		public override void OnConnectionStateChange (BluetoothGatt gatt, GattStatus status, ProfileState newState) {
 			base.OnConnectionStateChange (gatt, status, newState);
 			if ((int)status == 133) {
+				gatt.Close ();
+				this.gatt = null;
 				PublishGattStatusErrorNotification (status, "Error when connecting to device");
 			} else if (BluetoothConnectionStatus == ConnectionStatus.Connecting && newState == ProfileState.Connected) {
 				OnDeviceConnected (status);
@@ -151,6 +154,8 @@ namespace EvviTo.Android
 			base.OnServicesDiscovered (gatt, status);
 			if (status != GattStatus.Success) {
 				PublishGattStatusErrorNotification (status, "Error when discovering services");
+			} else if (!gatt.Services.Any (x => x.Uuid.CompareTo (UART_GUID) == 0)) {
+				PublishErrorNotification ("Unable to find the UART service.");
 			} else {
 				GetHandlesToUartServices (gatt);
 				PublishBluetoothActionCompleteNotification ();
@@ -243,7 +248,7 @@ namespace EvviTo.Android
 		}
 
 		private String GetGattErrorMessage(byte[] command) {
-			return "Error writing Gatt Characteristic: " + commandMessage;
+			return "Error writing Gatt Characteristic: " + BitConverter.ToString (command);
 		}
 
 		private BluetoothGattException GetBluetoothGattException(string message) {

@@ -17,6 +17,8 @@ namespace EvviTo.Android
         PropertyListener<string> titleListener;
         IAuthenticationService authenticationService;
         bool isMenuForLoggedInUser;
+        BroadcastReceiver connectivityReceiver;
+        BroadcastReceiver bluetoothReceiver;
 
         public IBluetoothService EvviToBluetoothService { get; private set; }
 
@@ -44,11 +46,20 @@ namespace EvviTo.Android
             viewModel.AuthenticateUserCommand.Execute(null);
         }
 
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            UnregisterReceiver(connectivityReceiver);
+            UnregisterReceiver(bluetoothReceiver);
+        }
+
         private void RegisterReceivers()
         {
             var statusNotifier = Bootstrapper.Resolve<IInternetConnectionStatusNotifier>();
-            RegisterReceiver(new ConnectivityBroadcastReceiver(new AndroidReachability(this), statusNotifier), new IntentFilter(ConnectivityManager.ConnectivityAction));
-            RegisterReceiver(new BluetoothBroadcastReceiver(EvviToBluetoothService), new IntentFilter(BluetoothAdapter.ActionStateChanged));
+            connectivityReceiver = new ConnectivityBroadcastReceiver(new AndroidReachability(this), statusNotifier);
+            bluetoothReceiver = new BluetoothBroadcastReceiver(EvviToBluetoothService);
+            RegisterReceiver(connectivityReceiver, new IntentFilter(ConnectivityManager.ConnectivityAction));
+            RegisterReceiver(bluetoothReceiver, new IntentFilter(BluetoothAdapter.ActionStateChanged));
         }
 
         public void NavigateToPath(ApplicationPath path)

@@ -90,6 +90,7 @@ namespace EvviTo.Shared
             }
 
             IsCallingServer = true;
+            UpdateCanTryAgainCommandStatus(false);
             if (bluetoothService.IsBluetoothEnabled)
             {
                 StartSync();
@@ -143,6 +144,7 @@ namespace EvviTo.Shared
             if (!bluetoothService.EnableBluetooth())
             {
                 dialogService.ShowErrorAlert("Bluetooth cannot be enabled on this device. Check your device settings. For instance, do you have flight mode enabled?");
+                StopSync("You must enable bluetooth before syncing with your device");
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.App: the application, activities, fragments (swapped on the main looper,
-// with their lifecycle) and alert dialogs (on top of the screen until a button is pressed).
+// with their lifecycle) and alert dialogs (on top of the screen until a button or back is pressed).
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -82,6 +82,10 @@ namespace Android.App
 		{
 		}
 
+		protected virtual void OnDestroy()
+		{
+		}
+
 		public virtual bool OnCreateOptionsMenu(IMenu menu)
 		{
 			return false;
@@ -102,8 +106,13 @@ namespace Android.App
 			Finish();
 		}
 
+		/// <summary>As on Android, a finished activity is destroyed once the main looper gets to it.</summary>
 		public void Finish()
 		{
+			if (!IsFinishing)
+			{
+				Looper.MainLooper.Post(OnDestroy);
+			}
 			IsFinishing = true;
 		}
 
@@ -244,12 +253,21 @@ namespace Android.App
 			}
 		}
 
+		public event EventHandler CancelEvent;
+
 		public void Dismiss()
 		{
 			lock (Showing)
 			{
 				Showing.Remove(this);
 			}
+		}
+
+		/// <summary>The back button on a dialog: it goes, then the app's cancel handler runs.</summary>
+		internal void Cancel()
+		{
+			Dismiss();
+			CancelEvent?.Invoke(this, EventArgs.Empty);
 		}
 	}
 

@@ -42,6 +42,14 @@ namespace Android.Content
 			return sticky;
 		}
 
+		public void UnregisterReceiver(BroadcastReceiver receiver)
+		{
+			lock (receivers)
+			{
+				receivers.RemoveAll(pair => pair.Key == receiver);
+			}
+		}
+
 		internal static void SendBroadcast(Context context, Intent intent)
 		{
 			List<BroadcastReceiver> matching;

@@ -87,7 +87,16 @@ namespace AndroidHost
 				case "menu":
 					return Menu(arguments.Length > 0 ? int.Parse(arguments[0]) : -1);
 				case "back":
-					Looper.MainLooper.Run(Activity.OnBackPressed);
+					Looper.MainLooper.Run(() =>
+					{
+						var dialog = TopDialog();
+						if (dialog != null)
+						{
+							dialog.Cancel();
+							return;
+						}
+						Activity.OnBackPressed();
+					});
 					return null;
 				case "ok":
 				case "no":

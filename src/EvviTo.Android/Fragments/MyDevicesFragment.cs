@@ -22,6 +22,7 @@ namespace EvviTo.Android
 
 		PropertyListener<IReadOnlyList<PairedDevice>> pairedDeviceListListener;
         PropertyListener<bool> isCallingServerListener;
+        PropertyListener<string> emptyDeviceListMessageListener;
 
         ProgressBar findingDevicesProgressBar;
         RelativeLayout myDevicesSpinnerLayout;
@@ -98,7 +99,7 @@ namespace EvviTo.Android
         private void BindUIControlsToViewModel()
         {
             ViewBinder.BindButtonToCommand(pairNewDeviceButton, viewModel.PairNewDeviceCommand, "Pair New Device");
-            viewModel.AddPropertyListener(() => viewModel.EmptyDeviceListMessage, (message) => emptyDeviceListMessageTextView.Text = message);
+            emptyDeviceListMessageListener = viewModel.AddPropertyListener(() => viewModel.EmptyDeviceListMessage, (message) => emptyDeviceListMessageTextView.Text = message);
             StartListeningToPairedDevicesProperty();
             StartListeningToIsCallingServerProperty();
         }
@@ -126,6 +127,7 @@ namespace EvviTo.Android
         {
             pairedDeviceListListener.Unsubscribe();
             isCallingServerListener.Unsubscribe();
+            emptyDeviceListMessageListener.Unsubscribe();
         }
 
 		class MyDevicesViewHolder : RecyclerView.ViewHolder

@@ -40,13 +40,15 @@ namespace EvviTo.Android
 		}
 
 		public void OnLeScan(BluetoothDevice device, int rssi, byte[] scanRecord) {
-			if (isScanning) {
-				if (IsDeviceAwaitingDiscovery(device) && IsPelralorDevice(device)) {
-					discoveredDevices.Add(device);
-					PublishNewDeviceFound(device);
+			lock (scanningLock) {
+				if (isScanning) {
+					if (IsDeviceAwaitingDiscovery(device) && IsPelralorDevice(device)) {
+						discoveredDevices.Add(device);
+						PublishNewDeviceFound(device);
+					}
+				} else {
+					availableDevicesSubject.OnCompleted();
 				}
-			} else {
-				availableDevicesSubject.OnCompleted();
 			}
 		}
 

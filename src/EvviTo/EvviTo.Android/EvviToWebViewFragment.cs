@@ -82,6 +82,9 @@ namespace EvviTo.Android
         
 		void StartListeningToViewModel()
 		{
+			progressListener?.Unsubscribe();
+			isCallingServerListener?.Unsubscribe();
+			isInternetAvailableListener?.Unsubscribe();
 			progressListener = viewModel.AddPropertyListener(() => viewModel.Progress, progress => 
 			{
 				progressBar.Progress = progress;

@@ -76,6 +76,7 @@ namespace EvviTo.Android
         
 		void BindEnableBluetoothButtonToBluetoothMessage()
 		{
+			bluetoothMessageListener?.Unsubscribe();
 			bluetoothMessageListener = viewModel.AddPropertyListener(() => viewModel.BluetoothMessage, bluetoothMessage =>
 			{
 				enableBluetoothButton.Text = bluetoothMessage;

@@ -57,6 +57,11 @@ namespace EvviTo.Android
 			});
 
 			Dialog dialog = builder.Create();
+			dialog.CancelEvent += (s, e) =>
+			{
+				dialogSubject.OnNext(false);
+				dialogSubject.OnCompleted();
+			};
             dialog.Show();
 
 			return result;

@@ -16,7 +16,7 @@ namespace EvviTo.Shared
             {
                 return null;
             }
-            var millisecs = (long) reader.Value;
+            var millisecs = Convert.ToDouble(reader.Value);
             return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(millisecs);
         }
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

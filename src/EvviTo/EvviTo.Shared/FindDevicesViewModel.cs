@@ -12,6 +12,7 @@ namespace EvviTo.Shared
         private const int NoSelectedIndex = -1;
         private readonly IBluetoothService bluetoothService;
         private IDisposable bluetoothScanListener;
+        private IDisposable pairingListener;
         private readonly List<EvviToDevice> availableDevices;
         private int selectedAvailableDeviceIndex;
         private string searchStatus;
@@ -146,13 +147,13 @@ namespace EvviTo.Shared
         {
             if (userDevicePairingService.MostRecentPairingObservable != null)
             {
-                userDevicePairingService.MostRecentPairingObservable
+                pairingListener = userDevicePairingService.MostRecentPairingObservable
                     .ObserveOn(Schedulers.UIThread)
                         .Subscribe(unit => 
                         { 
                             OnSuccessfulPairing(); 
                         }, 
-                        error => { NotifyListenersThatPairingHasStopped(); }
+                        error => { OnErrorInPairing(error); }
                     );
             }
         }
@@ -242,11 +243,11 @@ namespace EvviTo.Shared
 
         private void OnPairingConfirmed(bool isConfirmed)
         {
-            if (!isConfirmed) return;
+            if (!isConfirmed || IsCallingServer) return;
             PairingInstructions = "Pairing with your device. This may take a couple of minutes. Please wait";
             NotifyListenersThatPairingHasStarted();
             StopSearchingForBluetoothDevices();
-            userDevicePairingService.PairWithEvviToDevice(availableDevices[SelectedAvailableDeviceIndex])
+            pairingListener = userDevicePairingService.PairWithEvviToDevice(availableDevices[SelectedAvailableDeviceIndex])
                 .Timeout(TimeSpan.FromSeconds(120), Schedulers.UIThread)
                 .ObserveOn(Schedulers.UIThread)
                     .Subscribe( unit => 
@@ -271,6 +272,7 @@ namespace EvviTo.Shared
         private void OnErrorInPairing(Exception error)
         {
             NotifyListenersThatPairingHasStopped();
+            PairingInstructions = "Select your device and Pair or if your Airbrio device is not found ensure it is turned on and Search Again";
             if (error is EvviToDevicePairedWithAnotherPatientException)
             {
                 userDialog.ShowErrorAlert("This EvviTo device has been paired with a different patient. Please contact customer services or select a different device.");
@@ -318,6 +320,10 @@ namespace EvviTo.Shared
                 if (disposing && bluetoothScanListener != null)
                 {
                     bluetoothScanListener.Dispose();
+                }
+                if (disposing && pairingListener != null)
+                {
+                    pairingListener.Dispose();
                 }
                 disposed = true;
                 base.Dispose(disposing);

@@ -81,7 +81,7 @@ namespace EvviTo.Shared
                 return;
             }
 
-            patientService.RefreshPatients()
+            getDevicesListener = patientService.RefreshPatients()
                           .ObserveOn(Schedulers.UIThread)
                           .Subscribe(unit => { OnRefreshPatientsFinished(); },
                                      error => OnErrorWhenFetchingEvviToDevices(error));            

@@ -43,13 +43,13 @@ namespace EvviTo.Shared
             if (patientService.IsCurrentPatientAvailable) return GetPairedDevicesFromServer();
 
             return patientService.RefreshPatients()
-                         .SelectMany(unit => OnRefreshPatientsCompleted())
-                         .Catch<List<PairedDevice>, Exception>(exception => OnErrorRefreshingPatients(exception));
+                         .Catch<Unit, Exception>(exception => OnErrorRefreshingPatients(exception))
+                         .SelectMany(unit => OnRefreshPatientsCompleted());
         }
 
-		private IObservable<List<PairedDevice>> OnErrorRefreshingPatients(Exception exception)
+		private IObservable<Unit> OnErrorRefreshingPatients(Exception exception)
 		{
-		    return Observable.Throw<List<PairedDevice>>(new NoPatientsFoundException());
+		    return Observable.Throw<Unit>(new NoPatientsFoundException());
 		}
 
 		private IObservable<List<PairedDevice>> OnRefreshPatientsCompleted()

@@ -124,6 +124,7 @@ namespace EvviTo.Shared
 		    if (!isLastDevice)
 		    {
 		        if (eventListener != null) eventListener.Dispose();
+		        if (storageListener != null) storageListener.Dispose();
 		        GetEvents(devicesToSync.Dequeue());
 		        return;
 		    }

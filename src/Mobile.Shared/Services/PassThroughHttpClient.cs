@@ -27,10 +27,8 @@ namespace EvviTo.Shared
 
 		public Task<HttpResponseMessage> PostAsync (string requestUri, object objectToSerialise)
 		{
-      Console.WriteLine(objectToSerialise.ToString());
       Console.WriteLine("URI: " + requestUri);
       string serialisedObject = JsonConvert.SerializeObject(objectToSerialise);
-      Console.WriteLine("serialized " + serialisedObject);
 			return client.PostAsync (requestUri, new StringContent(serialisedObject, System.Text.Encoding.UTF8, "application/json"));
 		}
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using AndroidStandIn;
@@ -169,15 +170,15 @@ namespace EvviTo.Tests.Jobs
             }
         }
 
-        /// <summary>From My Devices, through How To Pair and the scan, pairs with Pelralor 01; returns what the scan found.</summary>
-        static string PairTheInhalerFound(AppSession app)
+        /// <summary>From My Devices, through How To Pair and the scan, pairs with Pelralor 01 (Pair pressed and confirmed that often); returns what the scan found.</summary>
+        static string PairTheInhalerFound(AppSession app, int presses = 1)
         {
             app.Do("tap PairNewDeviceButton");
             app.Do("tap findDevicesButton");
             var found = app.Do("waitfor Pelralor 01 5");
             app.Do("tap DeviceRadioButton");
-            app.Do("tap PairButton");
-            app.Do("ok");
+            for (int press = 0; press < presses; press++) app.Do("tap PairButton");
+            for (int press = 0; press < presses; press++) app.Do("ok");
             return found;
         }
 
@@ -188,8 +189,14 @@ namespace EvviTo.Tests.Jobs
             {
                 app.Start();
                 app.SignInToMyDevices("alice@pelralor.example", "alice-pass");
-                Assert.DoesNotContain("Headphones", PairTheInhalerFound(app));
+                var standardOutput = Console.Out;
+                var output = new StringWriter();
+                Console.SetOut(output);
+                Assert.DoesNotContain("Headphones", PairTheInhalerFound(app, presses: 2));
                 app.Do("waitfor Title: Successfully Paired");
+                Console.SetOut(standardOutput);
+                Assert.DoesNotContain("macaddress", output.ToString(), StringComparison.OrdinalIgnoreCase);
+                Assert.Single(app.Server.Log, line => line.StartsWith("GET /api/evviToDevices/"));
 
                 var inhaler = Phone.Inhalers[0];
                 Assert.Equal("Pelralor Alice", inhaler.Name);
@@ -239,6 +246,8 @@ namespace EvviTo.Tests.Jobs
                 app.Do("tap TryAgainButton");
                 app.Do("no");
                 Assert.Contains("You must enable bluetooth before syncing with your device", app.Do("screen"));
+                app.Do("tap TryAgainButton");
+                Assert.Contains("You must enable bluetooth before syncing with your device", app.Do("back"));
                 app.Do("bluetooth on");
                 app.Do("network off");
                 app.Do("tap TryAgainButton");

@@ -73,9 +73,10 @@ namespace EvviTo.Tests.Rules
 
         public event PropertyChangedEventHandler PropertyChanged;
         public string CurrentDeviceMacAddress => "02:00:00:AA:BB:CC";
-        public bool IsBluetoothEnabled => true;
+        public bool IsBluetoothEnabled { get; set; } = true;
+        public bool CanEnable = true;
         public void RaiseIsBluetoothEnabledPropertyChanged() => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsBluetoothEnabled)));
-        public bool EnableBluetooth() => true;
+        public bool EnableBluetooth() => CanEnable;
         public IObservable<EvviToDevice> ScanForAvailableDevices() => Observable.Empty<EvviToDevice>();
         public void StopScanningForAvailableDevices() { }
 
@@ -84,6 +85,12 @@ namespace EvviTo.Tests.Rules
             Paired.Add(device);
             return Observable.Return(Unit.Default);
         }
+    }
+
+    class FakeInternetMonitor : IInternetConnectionStatusMonitor
+    {
+        public InternetConnectionStatus InternetConnectionStatus => InternetConnectionStatus.Connected;
+        public IObservable<InternetConnectionStatus> InternetConnectionStatusChanged => Observable.Never<InternetConnectionStatus>();
     }
 
     class FakeLocalStore : IPairedDeviceLocalStore

@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reactive;
 using System.Reactive.Linq;
+using System.Reactive.Subjects;
 using EvviTo.Shared;
 using EvviTo.Shared.Exceptions;
 using EvviTo.Shared.Services;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace EvviTo.Tests.Rules
@@ -104,6 +109,40 @@ namespace EvviTo.Tests.Rules
 
             Assert.Equal(name, Assert.Single(bluetooth.Paired).Name);
             Assert.Equal(1, Assert.Single(api.AddedDevices).PatientId);
+        }
+
+        [Fact]
+        public void APairedDeviceStoredLocallyReadsBackWithItsDate()
+        {
+            var added = new DateTime(2026, 12, 1, 8, 0, 0, DateTimeKind.Utc);
+            var json = JsonConvert.SerializeObject(new List<PairedDevice> { new PairedDevice { DateAdded = added } });
+
+            Assert.Equal(added, JsonConvert.DeserializeObject<List<PairedDevice>>(json).Single().DateAdded);
+        }
+
+        class PairingInProgress : IDevicePairingService
+        {
+            public readonly Subject<Unit> Pairing = new Subject<Unit>();
+
+            public IObservable<Unit> PairWithEvviToDevice(EvviToDevice evviToDevice, UserDevice userDevice) => Pairing;
+        }
+
+        [Fact]
+        public void APairingThatFailsAfterTheScreenIsReenteredSaysWhy()
+        {
+            var bluetooth = new FakeBluetoothService();
+            var devicePairing = new PairingInProgress();
+            var userDevicePairing = new UserDevicePairingService(devicePairing, new MobileDeviceService("Pixel 3", "Google"), bluetooth);
+            userDevicePairing.PairWithEvviToDevice(new EvviToDevice("Pelralor 01"));
+            var dialogs = new FakeDialogs();
+            var viewModel = new FindDevicesViewModel(bluetooth, new ViewModelConfiguration { NavigateToView = path => { } }, dialogs,
+                                                     userDevicePairing, new FakeInternetMonitor()) { Schedulers = new ImmediateSchedulers() };
+            viewModel.Initialise();
+
+            devicePairing.Pairing.OnError(new EvviToDevicePairedWithAnotherPatientException());
+
+            Assert.Contains("paired with a different patient", Assert.Single(dialogs.Errors));
+            Assert.True(viewModel.SearchAgainCommand.CanExecute(null));
         }
     }
 }

@@ -140,6 +140,20 @@ namespace EvviTo.Tests.Rules
         }
 
         [Fact]
+        public void BluetoothThatCannotBeEnabledStopsTheSyncSoItCanBeTriedAgain()
+        {
+            var bluetooth = new FakeBluetoothService { IsBluetoothEnabled = false, CanEnable = false };
+            var viewModel = new DeviceSyncViewModel(null, new FakeDialogs(), bluetooth,
+                new ViewModelConfiguration { NavigateToView = path => { } }, new FakeInternetMonitor());
+
+            viewModel.Sync();
+
+            Assert.False(viewModel.IsCallingServer);
+            Assert.True(viewModel.TryAgainCommand.CanExecute(null));
+            Assert.Equal("You must enable bluetooth before syncing with your device", viewModel.SyncStatus);
+        }
+
+        [Fact]
         public void NewEventsAreStoredAndAStoringErrorReachesTheSubscriber()
         {
             var stored = Sync(source => source.Events.Add(new InhalerEvent()));
