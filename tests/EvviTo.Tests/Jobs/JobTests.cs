@@ -192,9 +192,15 @@ namespace EvviTo.Tests.Jobs
                 var standardOutput = Console.Out;
                 var output = new StringWriter();
                 Console.SetOut(output);
-                Assert.DoesNotContain("Headphones", PairTheInhalerFound(app, presses: 2));
-                app.Do("waitfor Title: Successfully Paired");
-                Console.SetOut(standardOutput);
+                try
+                {
+                    Assert.DoesNotContain("Headphones", PairTheInhalerFound(app, presses: 2));
+                    app.Do("waitfor Title: Successfully Paired");
+                }
+                finally
+                {
+                    Console.SetOut(standardOutput);
+                }
                 Assert.DoesNotContain("macaddress", output.ToString(), StringComparison.OrdinalIgnoreCase);
                 Assert.Single(app.Server.Log, line => line.StartsWith("GET /api/evviToDevices/"));
 
