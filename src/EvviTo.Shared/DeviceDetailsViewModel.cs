@@ -53,7 +53,7 @@ namespace EvviTo.Shared
 
         private void OnRemoveDeviceCommandExecuted (object obj)
         {
-            dialogService.ShowConfirmationAlert ("Remove Device", "You are about to remove this device from your account. Are you sure you wish to continue?")
+            dialogService.ShowConfirmationAlert (DialogTitles.RemoveDeviceTitle, ApplicationMessages.ConfirmDeviceRemoval)
             .Subscribe((isConfirmed) => OnDeviceConfirmation(isConfirmed));
         }
 
@@ -88,9 +88,9 @@ namespace EvviTo.Shared
         {
             if (!isConnectedToInternet ())
             {
-                return "No Internet Connection Detected. Please check your device settings and try again.";
+                return ApplicationMessages.NoInternetConnectionErrorMessage;
             }
-            return "These was an error removing your device. Please contact customer services if the problem persists.";
+            return ApplicationMessages.ErrorRemovingDevice;
         }
 
         bool isConnectedToInternet ()

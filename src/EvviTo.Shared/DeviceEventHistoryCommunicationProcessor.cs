@@ -27,7 +27,7 @@ namespace EvviTo.Shared {
 				eventHistorySubject.OnNext(eventHistory);
 				eventHistorySubject.OnCompleted();
 			} catch (Exception ex) {
-				eventHistorySubject.OnError(new BluetoothDeviceException("There was an error processing the latest events from the device", ex));
+				eventHistorySubject.OnError(new BluetoothDeviceException(ExceptionMessages.ErrorProcessingLatestDeviceEventsResponse, ex));
 			}
 		}
 

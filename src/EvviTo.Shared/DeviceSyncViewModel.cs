@@ -81,7 +81,7 @@ namespace EvviTo.Shared
 
         public void Sync()
         {
-            this.SyncStatus = "Starting to sync with device";
+            this.SyncStatus = ApplicationMessages.SyncStarting;
             if (internetMonitor.InternetConnectionStatus == InternetConnectionStatus.Disconnected)
             {
                 dialogService.ShowErrorAlert("No internet connection detected. You must be connected to the internet to sync with your Pelralor device. Check your settings and try again.");
@@ -97,7 +97,7 @@ namespace EvviTo.Shared
             }
             else
             {
-                dialogService.ShowConfirmationAlert(DialogTitles.EnableBluetooth, "You must enable bluetooth before syncing with your device. Do you want to enable it now?").Subscribe((userWantsToEnableBluetooth) => HandleEnableBluetoothUserPrompt(userWantsToEnableBluetooth));
+                dialogService.ShowConfirmationAlert(DialogTitles.EnableBluetooth, ApplicationMessages.EnableBluetoothToSync).Subscribe((userWantsToEnableBluetooth) => HandleEnableBluetoothUserPrompt(userWantsToEnableBluetooth));
             }
         }
 
@@ -135,7 +135,7 @@ namespace EvviTo.Shared
             }
             else
             {
-                StopSync("You must enable bluetooth before syncing with your device");
+                StopSync(ApplicationMessages.UnableToSyncAsBluetoothNotEnabled);
             }
         }
 
@@ -143,8 +143,8 @@ namespace EvviTo.Shared
         {
             if (!bluetoothService.EnableBluetooth())
             {
-                dialogService.ShowErrorAlert("Bluetooth cannot be enabled on this device. Check your device settings. For instance, do you have flight mode enabled?");
-                StopSync("You must enable bluetooth before syncing with your device");
+                dialogService.ShowErrorAlert(ApplicationMessages.BluetoothCannotBeEnabledMessage);
+                StopSync(ApplicationMessages.UnableToSyncAsBluetoothNotEnabled);
             }
         }
 
@@ -159,7 +159,7 @@ namespace EvviTo.Shared
                 }
                 else
                 {
-                    StopSync("You must enable bluetooth before syncing with your device");
+                    StopSync(ApplicationMessages.UnableToSyncAsBluetoothNotEnabled);
                 }
             }
         }

@@ -134,12 +134,12 @@ namespace EvviTo.Shared
             {
                 SubscribeToOngoingPairingProcess();
                 IsSearching = false;
-                PairingInstructions = "Pairing with your device. This may take a couple of minutes. Please wait";
+                PairingInstructions = ApplicationMessages.PairingInstructions;
                 NotifyListenersThatPairingHasStarted();
                 return;
             }
 
-            PairingInstructions = "Select your device and Pair or if your Airbrio device is not found ensure it is turned on and Search Again";
+            PairingInstructions = ApplicationMessages.FindingDevicesToPairInstructions;
             SearchForAvailableDevices();
         }
 
@@ -174,7 +174,7 @@ namespace EvviTo.Shared
         {
             if (!bluetoothService.IsBluetoothEnabled)
             {
-                userDialog.ShowErrorAlert("It is not possible to search for Bluetooth Devices as Bluetooth is not enabled on this device");
+                userDialog.ShowErrorAlert(ApplicationMessages.CannotSearchBluetoothDevicesAsNotEnabled);
                 NavigateToView(ApplicationPath.HowToPair);
                 return;
             }
@@ -213,7 +213,7 @@ namespace EvviTo.Shared
         private void OnSearchComplete()
         {
             bluetoothService.StopScanningForAvailableDevices();
-            PairingInstructions = "Select your device and Pair or if your Airbrio device is not found ensure it is turned on and Search Again";
+            PairingInstructions = ApplicationMessages.FindingDevicesToPairInstructions;
             MarkSearchAsStopped();
         }
 
@@ -237,14 +237,14 @@ namespace EvviTo.Shared
         private void OnPairCommandExecuted(object obj)
         {
             userDialog.ShowConfirmationAlert(DialogTitles.BeforePairingTitle,
-                                             "You are about to pair with your Airbrio Device. Please avoid interacting with your Airbrio and mobile devices whilst pairing takes place.")
+                                             ApplicationMessages.BeforePairing)
                 .Subscribe(isConfirmed => OnPairingConfirmed(isConfirmed));
         }
 
         private void OnPairingConfirmed(bool isConfirmed)
         {
             if (!isConfirmed || IsCallingServer) return;
-            PairingInstructions = "Pairing with your device. This may take a couple of minutes. Please wait";
+            PairingInstructions = ApplicationMessages.PairingInstructions;
             NotifyListenersThatPairingHasStarted();
             StopSearchingForBluetoothDevices();
             pairingListener = userDevicePairingService.PairWithEvviToDevice(availableDevices[SelectedAvailableDeviceIndex])
@@ -272,18 +272,18 @@ namespace EvviTo.Shared
         private void OnErrorInPairing(Exception error)
         {
             NotifyListenersThatPairingHasStopped();
-            PairingInstructions = "Select your device and Pair or if your Airbrio device is not found ensure it is turned on and Search Again";
+            PairingInstructions = ApplicationMessages.FindingDevicesToPairInstructions;
             if (error is EvviToDevicePairedWithAnotherPatientException)
             {
-                userDialog.ShowErrorAlert("This EvviTo device has been paired with a different patient. Please contact customer services or select a different device.");
+                userDialog.ShowErrorAlert(ApplicationMessages.BluetoothDevicePairiedWithAnotherPatientMessage);
                 return;
             }
             if (isNotConnectedToInternet())
             {
-                userDialog.ShowErrorAlert("No Internet Connection Detected. Please check your device settings and try again.");
+                userDialog.ShowErrorAlert(ApplicationMessages.NoInternetConnectionErrorMessage);
                 return;
             }
-            userDialog.ShowErrorAlert("There was an error pairing with your EvviTo device. Check that your mobile device is connected to the internet and that bluetooth is enabled.");
+            userDialog.ShowErrorAlert(ApplicationMessages.BluetoothDevicePairingErrorMessage);
         }
 
         private bool isNotConnectedToInternet()
@@ -304,7 +304,7 @@ namespace EvviTo.Shared
                 StopSearchingForBluetoothDevices();
                 return;
             }
-            userDialog.ShowErrorAlert("There was an error when searching for available Bluetooth devices. Check your device settings and try again.");
+            userDialog.ShowErrorAlert(ApplicationMessages.UnknownErrorWhenSearchingForAvailableDevices);
             StopSearchingForBluetoothDevices();
         }
 

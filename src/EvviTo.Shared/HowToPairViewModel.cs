@@ -40,7 +40,7 @@ namespace EvviTo.Shared
             catch (BluetoothNotSupportedException)
             {
                 isBluetoothSupported = false;
-                dialogService.ShowErrorAlert("This device is incompatible with your Airbrio device as it does not support Bluetooth.");
+                dialogService.ShowErrorAlert(ApplicationMessages.BluetoothNotSupportedMessage);
                 NotifyListenersOfChangedInBluetoothStatus();
             }
         }
@@ -66,7 +66,7 @@ namespace EvviTo.Shared
         {
             if (!bluetoothService.EnableBluetooth())
             {
-                dialogService.ShowErrorAlert("Bluetooth cannot be enabled on this device. Check your device settings. For instance, do you have flight mode enabled?");
+                dialogService.ShowErrorAlert(ApplicationMessages.BluetoothCannotBeEnabledMessage);
                 return;
             }
             IsCallingServer = true;

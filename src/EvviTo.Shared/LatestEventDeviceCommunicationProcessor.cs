@@ -32,7 +32,7 @@ namespace EvviTo.Shared {
 				GetEventsFromResponse(response);
 				PublishReceivedEventsWhenReadyForConsumption();
 			} catch (Exception ex) {
-				latestEventSubject.OnError(new BluetoothDeviceException("There was an error processing the latest events from the device", ex));
+				latestEventSubject.OnError(new BluetoothDeviceException(ExceptionMessages.ErrorProcessingLatestDeviceEventsResponse, ex));
 			}
 		}
 

@@ -95,7 +95,7 @@ namespace EvviTo.Shared
                 return;
             }
 
-		    EmptyDeviceListMessage = "You must add patient details before you can pair with the Airbrio device";
+		    EmptyDeviceListMessage = ApplicationMessages.UserMessageWhenNoPatientsOnAccountOnPairedDevices;
             ClearPairedDevices();
             IsCallingServer = false;
         }
@@ -112,7 +112,7 @@ namespace EvviTo.Shared
         {
             if (pairedDevices.Count == 0)
             {
-                EmptyDeviceListMessage = "To get started with Airbrio you must pair with your Airbrio device";
+                EmptyDeviceListMessage = ApplicationMessages.UserMessageWhenNoPairedDevices;
             }
             this.pairedDevices.Clear();
             this.pairedDevices.AddRange(pairedDevices);
@@ -127,24 +127,24 @@ namespace EvviTo.Shared
             ClearPairedDevices();
 
             var dialogTitleAndMessage = IsInternetAvailable ? 
-                "There was an error when checking for your paired devices. If the problem persists please contact customer service." : 
-                "No Internet Connection Detected. Please check your device settings and try again.";
+                ApplicationMessages.ErrorWhenGettingMyDevices : 
+                ApplicationMessages.NoInternetConnectionErrorMessage;
             dialogService.ShowErrorAlert(dialogTitleAndMessage);
 
-            EmptyDeviceListMessage = IsInternetAvailable ? "Unable to show paired devices as there was an error. Please try again later." : 
-                "No Internet Connection Detected. Please check your device settings and try again.";
+            EmptyDeviceListMessage = IsInternetAvailable ? ApplicationMessages.UserMessageWhenGettingGeneralErrorGettingPairedDevices : 
+                ApplicationMessages.UserWhenWhenNoInternetAndGettingPairedDevices;
         }
 
         private void OnPairNewDeviceCommandExecuted(object obj)
         {
             if (!patientService.IsCurrentPatientAvailable)
             {
-                dialogService.ShowErrorAlert("You cannot pair with a device at this time as no patient details are available. Check that your internet connection is available.");
+                dialogService.ShowErrorAlert(ApplicationMessages.CannotPairDevicesWhenNoPatient);
                 return;
             }
             if (!patientService.CurrentPatient.IsComplete)
             {
-                dialogService.ShowConfirmationAlert("Incomplete User", "You must complete patient registration before you can pair your device.")
+                dialogService.ShowConfirmationAlert(DialogTitles.IncompleteUser, ApplicationMessages.CannotPairDevicesWithIncompletePatient)
                     .Subscribe(confirmed => { OnIncompleteUserDialogDismissed(confirmed); });
                 return;
             }

@@ -21,7 +21,7 @@ namespace EvviTo.Shared
         {
             get
             {
-                return "LocalPairedDevices" + authenticationService.AuthenticatedUser.EmailAddress;   
+                return DatastoreKeys.LocalPairedDevices + authenticationService.AuthenticatedUser.EmailAddress;   
             }
         }
 

@@ -78,7 +78,7 @@ namespace EvviTo.Android
 
         private void BindUIControlsToViewModel()
         {
-            ViewBinder.BindLoadingButtonToCommand(removeButton, removeProgressBar, viewModel.RemoveDeviceCommand, viewModel, "Remove Device");
+            ViewBinder.BindLoadingButtonToCommand(removeButton, removeProgressBar, viewModel.RemoveDeviceCommand, viewModel, AccessibilityDescription.RemoveDeviceButton);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace EvviTo.Android
 
         private void BindUIControlsToViewModel()
         {
-            ViewBinder.BindButtonToCommand(tryAgainButton, viewModel.TryAgainCommand, "Try Again");
+            ViewBinder.BindButtonToCommand(tryAgainButton, viewModel.TryAgainCommand, AccessibilityDescription.TryAgainButton);
         }
 
         private void StartListeningToViewModel()

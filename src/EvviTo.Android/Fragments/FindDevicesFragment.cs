@@ -116,8 +116,8 @@ namespace EvviTo.Android
 
         private void BindUIControlsToViewModel()
         {
-            ViewBinder.BindButtonToCommand(searchButton, viewModel.SearchAgainCommand, "Search Again");
-            ViewBinder.BindLoadingButtonToCommand(pairButton, pairProgressBar, viewModel.PairCommand, viewModel, "Pair");
+            ViewBinder.BindButtonToCommand(searchButton, viewModel.SearchAgainCommand, AccessibilityDescription.SearchAgainButton);
+            ViewBinder.BindLoadingButtonToCommand(pairButton, pairProgressBar, viewModel.PairCommand, viewModel, AccessibilityDescription.PairButton);
         }
 
 		private void ConfigureAvailableDevicesRecyclerView()

@@ -68,8 +68,8 @@ namespace EvviTo.Android
         
 		void BindUIControlsToViewModel()
 		{
-			ViewBinder.BindLoadingButtonToCommand(enableBluetoothButton, enableDeviceProgressBar, viewModel.EnableBluetoothCommand, viewModel, "Enable Bluetooth");
-    		ViewBinder.BindButtonToCommand(findDevicesButton, viewModel.FindDevicesCommand, "Find Devices");
+			ViewBinder.BindLoadingButtonToCommand(enableBluetoothButton, enableDeviceProgressBar, viewModel.EnableBluetoothCommand, viewModel, AccessibilityDescription.EnableBluetoothButton);
+    		ViewBinder.BindButtonToCommand(findDevicesButton, viewModel.FindDevicesCommand, AccessibilityDescription.FindDevicesButton);
 
 			BindEnableBluetoothButtonToBluetoothMessage();
        }

@@ -98,7 +98,7 @@ namespace EvviTo.Android
 
         private void BindUIControlsToViewModel()
         {
-            ViewBinder.BindButtonToCommand(pairNewDeviceButton, viewModel.PairNewDeviceCommand, "Pair New Device");
+            ViewBinder.BindButtonToCommand(pairNewDeviceButton, viewModel.PairNewDeviceCommand, AccessibilityDescription.PairNewDeviceButton);
             emptyDeviceListMessageListener = viewModel.AddPropertyListener(() => viewModel.EmptyDeviceListMessage, (message) => emptyDeviceListMessageTextView.Text = message);
             StartListeningToPairedDevicesProperty();
             StartListeningToIsCallingServerProperty();

@@ -55,7 +55,7 @@ namespace EvviTo.Android
 
         private void BindUIControlsToViewModel()
         {
-            ViewBinder.BindButtonToCommand(completePairingButton, viewModel.CompletePairingCommand, "Complete Pairing");   
+            ViewBinder.BindButtonToCommand(completePairingButton, viewModel.CompletePairingCommand, AccessibilityDescription.CompletePairingButton);   
         }
     }
 }

@@ -83,8 +83,7 @@ namespace EvviTo.Shared
 
 		private void OnErrorWhenSearchingForDevices(Exception error)
 		{
-		    pairedDeviceSubject.OnError(new UnableToRetrievePairedDevicesException("There was an api error when " +
-		                                                                           "retrieving paired devices.", error));
+		    pairedDeviceSubject.OnError(new UnableToRetrievePairedDevicesException(ExceptionMessages.ApiErrorWhenRetrievingPairedDevices, error));
 		    CleanUp();
 		}
 

@@ -19,7 +19,7 @@ namespace EvviTo.Shared.Services {
 							.Catch<User, Exception>(HandleAuthenticationError)
 							.Do(returnedUser => {
 								returnedUser.LastAuthenticated = DateTime.Now;
-								datastore.WriteSecureObject("CurrentUser", returnedUser);
+								datastore.WriteSecureObject(DatastoreKeys.CurrentUser, returnedUser);
 								authenticatedUser = returnedUser;
 							});
 		}
@@ -27,7 +27,7 @@ namespace EvviTo.Shared.Services {
 		public bool IsThereALocallyStoredUser() {
 			try {
 			
-				return datastore.GetSecureObject<User>("CurrentUser") != null;
+				return datastore.GetSecureObject<User>(DatastoreKeys.CurrentUser) != null;
 			
 			} catch (Exception) {
 				return false;
@@ -35,7 +35,7 @@ namespace EvviTo.Shared.Services {
 		}
 
 		public IObservable<User> AuthenticateWithLocallyStoredUser() {
-			var currentUser = datastore.GetSecureObject<User>("CurrentUser");
+			var currentUser = datastore.GetSecureObject<User>(DatastoreKeys.CurrentUser);
 			return Authenticate(currentUser);
 		}
 
@@ -53,7 +53,7 @@ namespace EvviTo.Shared.Services {
 
 		public void Logout() {
 			try {
-				datastore.ClearSecureObject("CurrentUser");
+				datastore.ClearSecureObject(DatastoreKeys.CurrentUser);
 				RemoveAuthenticatedUser();
 			} catch (Exception ex) {
 				throw new EvviTo.Shared.Exceptions.OperationsException("There was an error logging out. See inner exception.", ex);

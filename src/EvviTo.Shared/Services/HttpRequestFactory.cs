@@ -10,7 +10,7 @@ namespace EvviTo.Shared
 
 		public HttpRequestMessage GetLoginRequest(User user) 
 		{
-			HttpRequestMessage httpRequestMessage  = new HttpRequestMessage (HttpMethod.Post, getUri ("account/login"));
+			HttpRequestMessage httpRequestMessage  = new HttpRequestMessage (HttpMethod.Post, getUri (ApiConstants.LoginPath));
 			httpRequestMessage.Headers.Add ("email", user.EmailAddress);
 			httpRequestMessage.Headers.Add ("password", user.Password);
 			return httpRequestMessage;
@@ -18,42 +18,42 @@ namespace EvviTo.Shared
 
 		public HttpRequestMessage GetEvviToDeviceRequest (string deviceId)
 		{
-			return new HttpRequestMessage (HttpMethod.Get, getUriWithPathParameter ("evviToDevices", deviceId));
+			return new HttpRequestMessage (HttpMethod.Get, getUriWithPathParameter (ApiConstants.EvviToDevices, deviceId));
 		}
 
 		public HttpRequestMessage GetPairedDevicesRequest (int patientId)
 		{
-			return new HttpRequestMessage (HttpMethod.Get, getUri ("pairedDevices") + "/" + patientId);
+			return new HttpRequestMessage (HttpMethod.Get, getUri (ApiConstants.PairedDevices) + "/" + patientId);
 		}
 
 		public HttpRequestMessage GetLastSyncedInhalerEventRequest (string evvitoDeviceId)
 		{
-			return new HttpRequestMessage (HttpMethod.Get, getUri("inhalerEvent") + "/lastSyncForDevice/" + evvitoDeviceId);
+			return new HttpRequestMessage (HttpMethod.Get, getUri(ApiConstants.InhalerEvent) + "/lastSyncForDevice/" + evvitoDeviceId);
 		}
 
 		public HttpRequestMessage GetPatientsForAccountRequest()
 		{
-			return new HttpRequestMessage (HttpMethod.Get, getUri ("patient/account"));
+			return new HttpRequestMessage (HttpMethod.Get, getUri (ApiConstants.AccountPatients));
 		}
 
 		public string GetCreateEvviToDeviceRequestUri ()
 		{
-			return getUri ("evviToDevices");
+			return getUri (ApiConstants.EvviToDevices);
 		}
 
 		public string GetCreateUserDeviceRequestUri ()
 		{
-			return getUri ("userDevices");
+			return getUri (ApiConstants.UserDevices);
 		}
 			
 		public string GetDeleteUserDeviceRequestUri (UserDevice device)
 		{
-			return string.Format ("{0}/{1}", getUri ("userDevices"), device.Id);
+			return string.Format ("{0}/{1}", getUri (ApiConstants.UserDevices), device.Id);
 		}
 
 		public string GetCreateInhalerEventsRequestUri ()
 		{
-			return getUri ("inhalerEvent/addEvents");
+			return getUri (ApiConstants.CreateInhalerEvents);
 		}
 
 		private string getUri (string apiPath) 

@@ -155,11 +155,11 @@ namespace EvviTo.Shared
 		private void ShowErrorMessage (Exception exception)
 		{
 			if (this.internetMonitor.InternetConnectionStatus == InternetConnectionStatus.Disconnected) {
-				dialogService.ShowErrorAlert ("No Internet Connection Detected. Please check your device settings and try again.");
+				dialogService.ShowErrorAlert (ApplicationMessages.NoInternetConnectionErrorMessage);
 			} else if (exception is ApiErrorResponseException) {
 				dialogService.ShowErrorAlert (exception.Message);
 			} else {
-				dialogService.ShowErrorAlert ("There was an unknown error. If the problem persists please contact customer services.");
+				dialogService.ShowErrorAlert (ApplicationMessages.UnknownErrorMessage);
 			}
 		}
 
