@@ -18,10 +18,10 @@ namespace EvviTo.Shared
 
         public byte[] GetSetDateTimeCommandMessage()
         {
-            message = new byte[10];
+            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength + BluetoothMessageConstants.fixedDateTimeLength];
             SetMessagePrefix();
             SetCommandDirective(BluetoothCommandDirective.SetDateTime);
-            SetPayloadSize(6);
+            SetPayloadSize(BluetoothMessageConstants.fixedDateTimeLength);
             SetPayloadWithDateTime();
             SetChecksum();
 
@@ -30,7 +30,7 @@ namespace EvviTo.Shared
 
         public byte[] GetSetNameCommandMessage(EvviToDevice testDevice)
         {
-            message = new byte[4 + testDevice.Name.Length];
+            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength + testDevice.Name.Length];
             SetMessagePrefix();
             SetCommandDirective(BluetoothCommandDirective.SetUserName);
             SetPayloadSize(testDevice.Name.Length);
@@ -42,7 +42,7 @@ namespace EvviTo.Shared
 
         public byte[] GetRetrieveEventHistoryCommand()
         {
-            message = new byte[4];
+            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength];
             SetMessagePrefix();
             SetCommandDirective(BluetoothCommandDirective.RetrieveEventHistory);
             SetPayloadSize(0);
@@ -53,10 +53,10 @@ namespace EvviTo.Shared
 
         public byte[] GetLatestEventsCommand(int numberOfEventsToRetrieve)
         {
-            message = new byte[5];
+            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength + BluetoothMessageConstants.singleIntCommandLength];
             SetMessagePrefix();
             SetCommandDirective(BluetoothCommandDirective.RetrieveLatestEvents);
-            SetPayloadSize(1);
+            SetPayloadSize(BluetoothMessageConstants.singleIntCommandLength);
             SetPayloadWithInt(numberOfEventsToRetrieve);
             SetChecksum();
 
@@ -65,7 +65,7 @@ namespace EvviTo.Shared
 
         private void SetChecksum()
         {
-            message[1] = checksumCalculator.CalculateChecksum(GetChecksumInput());
+            message[BluetoothMessageConstants.messageChecksumPosition] = checksumCalculator.CalculateChecksum(GetChecksumInput());
         }
 
         private byte[] GetChecksumInput()
@@ -93,22 +93,22 @@ namespace EvviTo.Shared
 
         private void SetPayload(byte[] payloadAsBytes)
         {
-            Array.Copy(payloadAsBytes, 0, message, 4, payloadAsBytes.Length);
+            Array.Copy(payloadAsBytes, 0, message, BluetoothMessageConstants.messagePayloadStartingPosition, payloadAsBytes.Length);
         }
 
         private void SetPayloadSize(int size)
         {
-            message[3] = Convert.ToByte(size);
+            message[BluetoothMessageConstants.messagePayloadSizePosition] = Convert.ToByte(size);
         }
 
         private void SetCommandDirective(BluetoothCommandDirective directive)
         {
-            message[2] = (byte)directive;
+            message[BluetoothMessageConstants.messageCommandDirectivePosition] = (byte)directive;
         }
 
         private void SetMessagePrefix()
         {
-            message[0] = 65;
+            message[BluetoothMessageConstants.messagePrefixPosition] = BluetoothMessageConstants.messagePrefix;
         }
     }
 }

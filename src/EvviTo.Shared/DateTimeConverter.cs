@@ -17,7 +17,7 @@ namespace EvviTo.Shared
                 return null;
             }
             var millisecs = Convert.ToDouble(reader.Value);
-            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(millisecs);
+            return epoch.AddMilliseconds(millisecs);
         }
         public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
         {

@@ -56,7 +56,7 @@ namespace EvviTo.Shared {
 		}
 
 		private int GetPayloadSize(byte[] response, int positionInReponse) {
-			return Convert.ToInt32(response[positionInReponse + 3]);
+			return Convert.ToInt32(response[positionInReponse + BluetoothMessageConstants.messagePayloadSizePosition]);
 		}
 
 		private void PublishReceivedEventsWhenReadyForConsumption() {

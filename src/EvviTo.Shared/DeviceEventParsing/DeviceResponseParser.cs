@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using AsNum = System.Convert;
-
 
 namespace EvviTo.Shared
 {
@@ -27,17 +25,17 @@ namespace EvviTo.Shared
 
         int GetIntFromTwoBytes(Byte[] bytes)
         {
-            return AsNum.ToInt32(bytes[0]) * 256 + AsNum.ToInt32(bytes[1]);
+            return Convert.ToInt32(bytes[0]) * 256 + Convert.ToInt32(bytes[1]);
         }
 
         public InhalerEvent ParseLatestEvent (byte[] commandResponse)
         {
             return new InhalerEvent.Builder()
                 .InhalerRecordId(GetIntFromTwoBytes(commandResponse.Skip(5).Take(2).ToArray()))
-                .LightColour(AppConstants.MidiToLedColourMapping[AsNum.ToInt32(commandResponse[7].GetLowNibble())])
-                .ShakeDuration(AsNum.ToInt32(commandResponse[10]))
+                .LightColour(AppConstants.MidiToLedColourMapping[Convert.ToInt32(commandResponse[7].GetLowNibble())])
+                .ShakeDuration(Convert.ToInt32(commandResponse[10]))
                 .EventStartTimestamp(dateTimeConverter.GetDateTime(commandResponse.Skip(11).Take(6).ToArray()))
-                .InhalationScore(AsNum.ToInt32(commandResponse[19]))
+                .InhalationScore(Convert.ToInt32(commandResponse[19]))
                 .Breathes(GetBreathes(commandResponse))
                 .Build();
         }
@@ -45,17 +43,17 @@ namespace EvviTo.Shared
         private List<Breathe> GetBreathes(byte[] commandResponse)
         {
             var breathes = new List<Breathe>();
-            var numBreathes = AsNum.ToInt32(commandResponse[17]);
+            var numBreathes = Convert.ToInt32(commandResponse[17]);
 
             for (int index = 0; index < numBreathes; index++)
             {
                 var breathe = new Breathe
                 {
                     BreatheIndex = index + 1,
-                    InhalationRate = AsNum.ToInt32(commandResponse[20 + (4 * index)]),
-                    AverageVolume = AsNum.ToInt32(commandResponse[21 + (4 * index)]),
-                    DurationOfBreath = AsNum.ToInt32(commandResponse[22 + (4 * index)]),
-                    TimeSinceLastBreath = AsNum.ToInt32(commandResponse[23 + (4 * index)]),
+                    InhalationRate = Convert.ToInt32(commandResponse[20 + (4 * index)]),
+                    AverageVolume = Convert.ToInt32(commandResponse[21 + (4 * index)]),
+                    DurationOfBreath = Convert.ToInt32(commandResponse[22 + (4 * index)]),
+                    TimeSinceLastBreath = Convert.ToInt32(commandResponse[23 + (4 * index)]),
                 };
 
                 breathes.Add(breathe);

@@ -60,7 +60,7 @@ namespace EvviTo.Shared
         private int GetCommandLength(byte[] commandResponse)
         {
             int payloadSize = GetPayloadSize(commandResponse);
-            return 4 + payloadSize;
+            return BluetoothMessageConstants.fixedCommandDescriptionLength + payloadSize;
         }
 
         private bool IsEventCommand(byte[] commandResponse)
