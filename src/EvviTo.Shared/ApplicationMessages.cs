@@ -5,7 +5,7 @@ namespace EvviTo.Shared
         public const string BeforePairing = "You are about to pair with your Airbrio Device. Please avoid interacting with your Airbrio and mobile devices whilst pairing takes place.";
         public const string NoInternetConnectionErrorMessage = "No Internet Connection Detected. Please check your device settings and try again.";
 
-        public const string UserWhenWhenNoInternetAndGettingPairedDevices = "No Internet Connection Detected. Please check your device settings and try again.";
+        public const string UserMessageWhenNoInternetAndGettingPairedDevices = "No Internet Connection Detected. Please check your device settings and try again.";
         public const string UserMessageWhenGettingGeneralErrorGettingPairedDevices = "Unable to show paired devices as there was an error. Please try again later.";
         public const string UserMessageWhenNoPairedDevices = "To get started with Airbrio you must pair with your Airbrio device";
         public const string UserMessageWhenNoPatientsOnAccountOnPairedDevices = "You must add patient details before you can pair with the Airbrio device";

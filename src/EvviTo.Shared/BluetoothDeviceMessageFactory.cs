@@ -28,13 +28,13 @@ namespace EvviTo.Shared
             return message;
         }
 
-        public byte[] GetSetNameCommandMessage(EvviToDevice testDevice)
+        public byte[] GetSetNameCommandMessage(EvviToDevice device)
         {
-            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength + testDevice.Name.Length];
+            message = new byte[BluetoothMessageConstants.fixedCommandDescriptionLength + device.Name.Length];
             SetMessagePrefix();
             SetCommandDirective(BluetoothCommandDirective.SetUserName);
-            SetPayloadSize(testDevice.Name.Length);
-            SetPayloadAsAscii(testDevice.Name);
+            SetPayloadSize(device.Name.Length);
+            SetPayloadAsAscii(device.Name);
             SetChecksum();
 
             return message;

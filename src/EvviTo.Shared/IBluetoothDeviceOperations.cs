@@ -5,7 +5,7 @@ using System.Reactive;
 namespace EvviTo.Shared {
 
 	public interface IBluetoothDeviceMessageFactory {
-		byte[] GetSetNameCommandMessage (EvviToDevice testDevice);
+		byte[] GetSetNameCommandMessage (EvviToDevice device);
 		byte[] GetSetDateTimeCommandMessage ();
 		byte[] GetRetrieveEventHistoryCommand ();
 		byte[] GetLatestEventsCommand (int numberOfEventsToRetrieve);

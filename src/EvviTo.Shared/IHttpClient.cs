@@ -5,7 +5,7 @@ namespace EvviTo.Shared
 {
     public interface IHttpClient
     {
-        void AddAuthTokenToHeaders(string testToken);
+        void AddAuthTokenToHeaders(string token);
         Task<HttpResponseMessage> SendAsync(HttpRequestMessage requestMessage);
         Task<HttpResponseMessage> PostAsync(string requestUri, object objectToSerialize);
         Task<HttpResponseMessage> DeleteAsync(string deleteUri);

@@ -6,18 +6,18 @@ namespace EvviTo.Shared
 {
     public class JWTTokenUtility
     {
-        private const int JWTTokenExpiryInMilliseconds = 3600;
+        private const int JWTTokenExpiryInSeconds = 3600;
 
         public bool IsTokenExpired(string token)
         {
             byte[][] payloads = Parse(token);
 
             dynamic obj = JsonConvert.DeserializeObject<dynamic>(Encoding.UTF8.GetString(payloads[1]));
-            var tokenExpiryInMilliseconds = obj.exp.Value;
+            var tokenExpiry = obj.exp.Value;
 
-            AdjustExpiryTime(ref tokenExpiryInMilliseconds);
+            AdjustExpiryTime(ref tokenExpiry);
 
-            DateTime expirationDate = GetDateTimeBasedOnUnixTime(tokenExpiryInMilliseconds);
+            DateTime expirationDate = GetDateTimeBasedOnUnixTime(tokenExpiry);
 
             return IsExpirationDateInThePast(expirationDate);
         }
@@ -33,9 +33,9 @@ namespace EvviTo.Shared
             return convertedDateTime.AddMilliseconds(tokenExpiryInMilliseconds);
         }
 
-        private void AdjustExpiryTime(ref dynamic tokenExpiryInMilliseconds)
+        private void AdjustExpiryTime(ref dynamic tokenExpiry)
         {
-            tokenExpiryInMilliseconds = (tokenExpiryInMilliseconds - JWTTokenExpiryInMilliseconds) * 1000;
+            tokenExpiry = (tokenExpiry - JWTTokenExpiryInSeconds) * 1000;
         }
 
         private byte[][] Parse(string token)

@@ -9,14 +9,14 @@ namespace EvviTo.Shared {
 		private const int MessageHeaderSize = 4;
 		private AsyncSubject<List<InhalerEvent>> latestEventSubject;
 		private readonly IBluetoothDeviceMessageFactory messageFactory;
-		private readonly IDeviceResponseParser responseProcessor;
+		private readonly IDeviceResponseParser responseParser;
 		private List<InhalerEvent> retrievedEvents;
 		private int numberOfExpectedEvents;
 
 		public LatestEventDeviceCommunicationProcessor(
 				IBluetoothDeviceMessageFactory messageFactory,
-				IDeviceResponseParser responseProcessor) {
-			this.responseProcessor = responseProcessor;
+				IDeviceResponseParser responseParser) {
+			this.responseParser = responseParser;
 			this.messageFactory = messageFactory;
 			PublishDeviceErrorAction = OnDeviceError;
 			ProcessLatestEventsReceivedAction = OnEventsReceived;
@@ -38,7 +38,7 @@ namespace EvviTo.Shared {
 
 		private void GetEventsFromResponse(byte[] response) {
 			for (var currentPositionInResponse = 0; IsThereAnEventToProcess(response, currentPositionInResponse); currentPositionInResponse += GetEventLength(response, currentPositionInResponse)) {
-				var inhalerEvent = responseProcessor.ParseLatestEvent(GetNextEventResponse(response, currentPositionInResponse));
+				var inhalerEvent = responseParser.ParseLatestEvent(GetNextEventResponse(response, currentPositionInResponse));
 				retrievedEvents.Add(inhalerEvent);
 			}
 		}

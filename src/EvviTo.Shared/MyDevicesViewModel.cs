@@ -132,7 +132,7 @@ namespace EvviTo.Shared
             dialogService.ShowErrorAlert(dialogTitleAndMessage);
 
             EmptyDeviceListMessage = IsInternetAvailable ? ApplicationMessages.UserMessageWhenGettingGeneralErrorGettingPairedDevices : 
-                ApplicationMessages.UserWhenWhenNoInternetAndGettingPairedDevices;
+                ApplicationMessages.UserMessageWhenNoInternetAndGettingPairedDevices;
         }
 
         private void OnPairNewDeviceCommandExecuted(object obj)

@@ -42,9 +42,9 @@ namespace EvviTo.Android
 			};
 
 			var currentPairedDevice = Bootstrapper.Resolve<ICurrentPairedDevice>();
-            var android_userdialog_service = new AndroidUserDialogService(Activity);
+            var userDialogService = new AndroidUserDialogService(Activity);
             var internetConnectionStatusMonitor = Bootstrapper.Resolve<IInternetConnectionStatusMonitor>();
-            viewModel = new DeviceDetailsViewModel(viewModelConfiguration, currentPairedDevice, android_userdialog_service, internetConnectionStatusMonitor);
+            viewModel = new DeviceDetailsViewModel(viewModelConfiguration, currentPairedDevice, userDialogService, internetConnectionStatusMonitor);
 		}
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -37,20 +37,20 @@ namespace EvviTo.Android
 
         private void BuildViewModel()
         {
-            var android_userdialog_service = new AndroidUserDialogService(Activity);
+            var userDialogService = new AndroidUserDialogService(Activity);
 
-            var mainactivity = (MainActivity)Activity;
-            var bluetoothService = mainactivity.EvviToBluetoothService;
+            var mainActivity = (MainActivity)Activity;
+            var bluetoothService = mainActivity.EvviToBluetoothService;
             
 			var viewModelConfiguration = new ViewModelConfiguration
 			{
-                NavigateToView = mainactivity.NavigateToPath
+                NavigateToView = mainActivity.NavigateToPath
 			};
 
-            var deviceSyncService = mainactivity.DeviceSyncService;
+            var deviceSyncService = mainActivity.DeviceSyncService;
 
             var internetConnectionMonitor = Bootstrapper.Resolve<IInternetConnectionStatusMonitor>();
-            viewModel = new DeviceSyncViewModel(deviceSyncService, android_userdialog_service, bluetoothService, viewModelConfiguration, internetConnectionMonitor);
+            viewModel = new DeviceSyncViewModel(deviceSyncService, userDialogService, bluetoothService, viewModelConfiguration, internetConnectionMonitor);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

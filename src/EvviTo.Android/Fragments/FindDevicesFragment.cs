@@ -84,18 +84,18 @@ namespace EvviTo.Android
 
         private void BuildViewModel()
         {
-            var android_userdialog_service = new AndroidUserDialogService(Activity);
+            var userDialogService = new AndroidUserDialogService(Activity);
 
-            var mainactivity = (MainActivity)Activity;
-            var bluetoothService = mainactivity.EvviToBluetoothService;
+            var mainActivity = (MainActivity)Activity;
+            var bluetoothService = mainActivity.EvviToBluetoothService;
 
 			var viewModelConfiguration = new ViewModelConfiguration
 			{
-				NavigateToView = mainactivity.NavigateToPath
+				NavigateToView = mainActivity.NavigateToPath
 			};
 
             var internetConnectionStatusMonitor = Bootstrapper.Resolve<IInternetConnectionStatusMonitor>();
-			viewModel = new FindDevicesViewModel(bluetoothService, viewModelConfiguration, android_userdialog_service, mainactivity.UserDevicePairingService, internetConnectionStatusMonitor);
+			viewModel = new FindDevicesViewModel(bluetoothService, viewModelConfiguration, userDialogService, mainActivity.UserDevicePairingService, internetConnectionStatusMonitor);
         }
 
         private void BindUIControls(View view)

@@ -42,9 +42,9 @@ namespace EvviTo.Android
             };
 
             var authenticationService = Bootstrapper.Resolve<IAuthenticationService>();
-            var android_userdialog_service = new AndroidUserDialogService(Activity);
+            var userDialogService = new AndroidUserDialogService(Activity);
             var internetConnectionStatusMonitor = Bootstrapper.Resolve<IInternetConnectionStatusMonitor>();
-            viewModel = new LoginViewModel(viewModelConfiguration, authenticationService, android_userdialog_service, internetConnectionStatusMonitor);
+            viewModel = new LoginViewModel(viewModelConfiguration, authenticationService, userDialogService, internetConnectionStatusMonitor);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)

@@ -55,11 +55,11 @@ namespace EvviTo.Android
 			};
 
 			var patientService = Bootstrapper.Resolve<IPatientService>();
-			var api_client = Bootstrapper.Resolve<IEvviToApiClient>();
+			var apiClient = Bootstrapper.Resolve<IEvviToApiClient>();
 			var currentPairedDevice = Bootstrapper.Resolve<ICurrentPairedDevice>();
-            var android_userdialog_service = new AndroidUserDialogService(Activity);
+            var userDialogService = new AndroidUserDialogService(Activity);
             var internetConnectionStatusMonitor = Bootstrapper.Resolve<IInternetConnectionStatusMonitor>();
-            viewModel = new MyDevicesViewModel(viewModelConfiguration, api_client, patientService, android_userdialog_service, currentPairedDevice, internetConnectionStatusMonitor);
+            viewModel = new MyDevicesViewModel(viewModelConfiguration, apiClient, patientService, userDialogService, currentPairedDevice, internetConnectionStatusMonitor);
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
