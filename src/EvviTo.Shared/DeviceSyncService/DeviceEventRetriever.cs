@@ -90,7 +90,7 @@ namespace EvviTo.Shared
 
             int numToBeRetrieved = deviceEventHistory.LatestEventNumber - syncId;
 
-            return AdjustNumberOfEventsToBeRetrievedToAllowForEventsActuallyStoredOnDevice(deviceEventHistory, numToBeRetrieved); ;
+            return AdjustNumberOfEventsToBeRetrievedToAllowForEventsActuallyStoredOnDevice(deviceEventHistory, numToBeRetrieved);
         }
 
         private int AdjustNumberOfEventsToBeRetrievedToAllowForEventsActuallyStoredOnDevice(DeviceEventHistory deviceEventHistory, int numberToBeRetrieved)
