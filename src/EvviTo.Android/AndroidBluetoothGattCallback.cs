@@ -154,7 +154,7 @@ namespace EvviTo.Android
 			base.OnServicesDiscovered (gatt, status);
 			if (status != GattStatus.Success) {
 				PublishGattStatusErrorNotification (status, "Error when discovering services");
-			} else if (!gatt.Services.Any (x => x.Uuid.CompareTo (UART_GUID) == 0)) {
+			} else if (!gatt.Services.Any (IsUartService)) {
 				PublishErrorNotification ("Unable to find the UART service.");
 			} else {
 				GetHandlesToUartServices (gatt);
@@ -256,9 +256,13 @@ namespace EvviTo.Android
 		}
 
 		private void GetHandlesToUartServices(BluetoothGatt gatt) {
-			gattService = gatt.Services.First (x => x.Uuid.CompareTo (UART_GUID) == 0);
+			gattService = gatt.Services.First (IsUartService);
 			tx = gattService.GetCharacteristic (TX_GUID);
 			rx = gattService.GetCharacteristic (RX_GUID);
+		}
+
+		private bool IsUartService(BluetoothGattService service) {
+			return service.Uuid.CompareTo (UART_GUID) == 0;
 		}
 
 		private bool IsGetEventsCommand() {
